@@ -1,0 +1,9 @@
+/// <summary>
+/// Two values, forward and backward.
+/// </summary>
+public enum ChangeDirection
+{
+	EAT_FORWARD,
+	EAT_BACKWARD,
+
+}
