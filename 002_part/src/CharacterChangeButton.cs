@@ -47,7 +47,7 @@ public class CharacterChangeButton : MenuButton
 
 
 
-        if (type == ChangeDirection.Next)
+        if (type == ChangeDirection.EAT_FORWARD)
         {
             characters.Next();
 

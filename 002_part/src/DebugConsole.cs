@@ -1,4 +1,22 @@
+using System.Collections.Generic;
 using UnityEngine;
+
+/// <summary>
+/// Keeps the watched values by name and writes its log through Debug.Log. TouchManager opens and
+/// closes it with a third finger.
+/// </summary>
+public static class DebugConsole {
+  public static bool IsOpen = false;
+  private static Dictionary<string, WatchVar> watchVars = new Dictionary<string, WatchVar>();
+
+  public static void RegisterWatchVar(string name, WatchVar watchVar) {
+    watchVars[name] = watchVar;
+  }
+
+  public static void Log(string message) {
+    Debug.Log(message);
+  }
+}
 
 /// <summary>
 /// Each instance registers itself with DebugConsole under its name when built. Changing Name later

@@ -75,7 +75,7 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
 
     private void Start()
     {
-        charmgr = GameObject.Find("Player").GetComponent<CharacterMgr>();
+        charmgr = GameObject.Find("Player").GetComponent<CharacterManager>();
 
         manager = SingletonBehaviour<WorldManager>.Instance;
         character = GameObject.Find("Player");
@@ -242,7 +242,7 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
 
     private ParticleSystem jetPackEffect;
     private GameObject character;
-    private CharacterMgr charmgr;
+    private CharacterManager charmgr;
     // variables used  to control block and damage
     private bool IsBlocked = false;
     private bool IsPartiallyBlocked= false;

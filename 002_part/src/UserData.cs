@@ -292,7 +292,7 @@ public class UserData : MonoBehaviour
 	
 	public static bool IsItemUsed(EItemType itemType, int itemLevel)
 	{
-		bool ok = false;
+		bool ok = GetItemLevel(itemType) == itemLevel;
 
 		return ok;
 	}
@@ -415,13 +415,13 @@ public class UserData : MonoBehaviour
 	
 	public static bool IsItemOwned(EItemType itemType, int itemLevel)
 	{
-		bool result = false;
+		bool result = PlayerPrefs.GetInt("owned_" + itemType + itemLevel) == 1;
 		
 		return result;
 	}
 	
 	public static void OwnItem(EItemType itemType, int itemLevel)
 	{
-		
+		PlayerPrefs.SetInt("owned_" + itemType + itemLevel, 1);
 	}
 }

@@ -26,7 +26,7 @@ public class soundBar : MenuButton {
 
 		colliderMesh = GetComponent<BoxCollider>();
 		
-		if(type == ESoundBarType.BGS){
+		if(type == ESoundBarType.EST_BGS){
 			MenuManager.setGBSVolume(UserData.BGSVolume);
 			Hud.SetToRatio(metter.transform, UserData.BGSVolume, size, UVWidth);
 		}
@@ -73,7 +73,7 @@ public class soundBar : MenuButton {
 			
 			Hud.SetToRatio(metter.transform, percent, size, UVWidth);
 			
-			if(type == ESoundBarType.BGS){
+			if(type == ESoundBarType.EST_BGS){
 				UserData.BGSVolume = percent;
 				MenuManager.setGBSVolume(percent);
 			}
