@@ -123,7 +123,7 @@ class Assets
         tower.bullet = bullet;
         var bulletController = bullet.AddComponent<BulletController>();
         bulletController.parent = tower;
-        bulletController.explosion = Make.Particles("Explosion", root.transform, 0, 0, 0);
+        bulletController.explosion = Make.Particles("Explosion", root.transform, 0, 0, 0, false);
         return root;
     }
 

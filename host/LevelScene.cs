@@ -128,7 +128,7 @@ class LevelScene
         player.layer = 2;
         player.AddComponent<Rigidbody>().isKinematic = true;
         var body = player.AddComponent<CapsuleCollider>();
-        body.radius = 0.3f;
+        body.radius = 0.5f;
         body.height = 1.7f;
         body.center = new Vector3(0, 0.85f, 0);
         var move = player.AddComponent<PlayerMove>();
@@ -142,19 +142,19 @@ class LevelScene
         player.AddComponent<CharacterCollision>();
 
         var triggers = Make.Node("Triggers", player.transform, 0, 0, 0);
-        Part("Front", triggers.transform, new Vector3(0, 1.1f, 0.4f), new Vector3(0.5f, 1, 0.3f));
-        Part("Buffor", triggers.transform, new Vector3(0, 0.3f, 0.4f), new Vector3(0.5f, 0.5f, 0.3f));
+        Part("Front", triggers.transform, new Vector3(0, 1.1f, 0.35f), new Vector3(0.5f, 1, 0.3f));
+        Part("Buffor", triggers.transform, new Vector3(0, 0.3f, 0.35f), new Vector3(0.5f, 0.5f, 0.3f));
         Part("Left", triggers.transform, new Vector3(-0.35f, 0.85f, 0), new Vector3(0.2f, 1.4f, 0.5f));
         Part("Right", triggers.transform, new Vector3(0.35f, 0.85f, 0), new Vector3(0.2f, 1.4f, 0.5f));
-        Part("FrontLeft", triggers.transform, new Vector3(-0.35f, 0.85f, 0.4f), new Vector3(0.2f, 1.4f, 0.3f));
-        Part("FrontRight", triggers.transform, new Vector3(0.35f, 0.85f, 0.4f), new Vector3(0.2f, 1.4f, 0.3f));
+        Part("FrontLeft", triggers.transform, new Vector3(-0.35f, 0.85f, 0.35f), new Vector3(0.2f, 1.4f, 0.3f));
+        Part("FrontRight", triggers.transform, new Vector3(0.35f, 0.85f, 0.35f), new Vector3(0.2f, 1.4f, 0.3f));
 
         var position = Make.Node("CharacterPosition", player.transform, 0, 0, 0);
         Make.Node("SurfaceRay", position.transform, 0, 0, 0);
         Make.Node("FrontSurfaceRay", position.transform, 0, 0, 0.6f);
         Make.Node("BackRay", position.transform, 0, 0, -0.5f);
         move.CharacterPosition = position.transform;
-        move.ImmportalParticles = Make.Particles("ImmortalEffect", position.transform, 0, 1, 0);
+        move.ImmportalParticles = Make.Particles("ImmortalEffect", position.transform, 0, 1, 0, false);
 
         var model = Make.Node("Model", position.transform, 0, 0, 0);
         var robot = (GameObject)Object.Instantiate(assets.Robots[0]);
@@ -169,8 +169,8 @@ class LevelScene
         manager.TrailRigt = Make.Node("TrailRight", position.transform, 0.3f, 1, 0);
         manager.FireLeft = Make.Particles("FireLeft", position.transform, -0.3f, 0.8f, 0);
         manager.FireRight = Make.Particles("FireRight", position.transform, 0.3f, 0.8f, 0);
-        manager.Energy = Make.Particles("Energy", position.transform, 0, 1, 0);
-        manager.LifeUp = Make.Particles("LifeUp", position.transform, 0, 1, 0);
+        manager.Energy = Make.Particles("Energy", position.transform, 0, 1, 0, false);
+        manager.LifeUp = Make.Particles("LifeUp", position.transform, 0, 1, 0, false);
         return player;
     }
 

@@ -63,7 +63,7 @@ class MenuScene
         Leaderboards(leaderboards);
         Share(share);
         foreach (var panel in new[] { summary, robots, shop, achievements, options, newPlayer, levels, facebook, leaderboards, share })
-            Make.Button<MenuPrevElement>(panel.name + "Back", panel.transform, -7.5f, 3.6f, "Back", 2.5f, 1);
+            Make.Button<MenuPrevElement>(Camel(panel.name) + "Back", panel.transform, -7.5f, 3.6f, "Back", 2.5f, 1);
 
         var manager = Make.Node("MenuManager", null, 0, 0, 10).AddComponent<MenuManager>();
         manager.initClick = Make.Sound("Click", manager.transform);
@@ -75,6 +75,12 @@ class MenuScene
         text.renderer.enabled = false;
         text.gameObject.AddComponent<Points>();
         manager.DynamiTexts = text.gameObject;
+    }
+
+    // "summary_screen" gives "SummaryScreen".
+    static string Camel(string name)
+    {
+        return string.Concat(System.Array.ConvertAll(name.Split('_'), w => char.ToUpper(w[0]) + w.Substring(1)));
     }
 
     // A panel off the screen to the right, brought into view by its "show" clip.
@@ -170,7 +176,7 @@ class MenuScene
     {
         var go = Make.Node("RobotChoice", panel.transform, 0, 0, 0);
         var character = Make.Node("Character", go.transform, 0, 0.5f, -0.5f);
-        var effect = Make.Particles("Puff", go.transform, 0, 0.5f, -0.5f);
+        var effect = Make.Particles("Puff", go.transform, 0, 0.5f, -0.5f, false);
         var name = Make.Text("RobotName", go.transform, new Vector3(0, -2, -0.1f), string.Empty);
         var dots = new MeshRenderer[assets.Robots.Length];
         for (int i = 0; i < dots.Length; i++)
@@ -337,7 +343,8 @@ class MenuScene
             button.levelNumber = level;
             button.unlockingParamName = "Level" + level + "unLocked";
             button.loadingElem = loadingPanel;
-            button.lockElem = Mark("Level" + level + "Lock", panel.transform, true, -6 + 5 * level, -1.2f).gameObject;
+            if (level > 1)
+                button.lockElem = Mark("Level" + level + "Lock", panel.transform, true, -6 + 5 * level, -1.2f).gameObject;
         }
     }
 

@@ -284,9 +284,10 @@ public class Session
         text.AppendLine("texts:");
         foreach (var row in texts)
             text.AppendLine("  " + string.Join(" | ", row.OrderBy(t => t.at.x).Select(t => t.text.Replace("\n", " / "))));
-        if (Engine.Labels.Count > 0)
-            text.AppendLine("labels: " + string.Join(", ", Engine.Labels.Select(l => "\"" + l.Value + "\"")));
-        var marks = Marks.Where(m => m && m.renderer.isVisible).Select(m => m.name + Under(m)).ToList();
+        var labels = Engine.Labels.Where(l => l.Key.x < UnityEngine.Screen.width && l.Key.x + l.Key.width > 0 && l.Key.y < UnityEngine.Screen.height && l.Key.y + l.Key.height > 0).ToList();
+        if (labels.Count > 0)
+            text.AppendLine("labels: " + string.Join(", ", labels.Select(l => string.Format(CultureInfo.InvariantCulture, "\"{0}\" at {1:F0},{2:F0}", l.Value, l.Key.x, l.Key.y))));
+        var marks = Marks.Where(m => m && m.renderer.isVisible).Select(m => m.transform.parent.name + "/" + m.name + Under(m)).ToList();
         if (marks.Count > 0)
             text.AppendLine("marks: " + string.Join(", ", marks));
         foreach (var m in Materials.Where(m => m && m.renderer.isVisible))
@@ -316,19 +317,29 @@ public class Session
         string state = move.IsDead ? "hit" : GameManager.IsBonusLevel ? "flying in the bonus level" : move.isJumping ? "in the air" : move.isRolling ? "rolling" : "running";
         text.AppendLine(string.Format(CultureInfo.InvariantCulture, "robot: lane {0}, height {1:F2}, speed {2:F1}, {3}",
             Math.Round(robot.x / Assets.LaneWidth), robot.y, move.speed, state));
+        var manager = Find<CharacterManager>();
+        if (manager != null && manager.chosenCharacter != null)
+        {
+            var clips = manager.chosenCharacter.GetComponent<Animation>().Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name);
+            var tools = new[] { manager.JetPackTool, manager.MotorTool }.Where(t => t.gameObject.activeInHierarchy).Select(t => t.name);
+            var effects = manager.GetComponentsInChildren<ParticleSystem>().Where(p => p.isPlaying).Select(p => p.name)
+                .Concat(new[] { manager.TrailLeft, manager.TrailRigt }.Where(t => t.activeInHierarchy).Select(t => t.name));
+            text.AppendLine("clip: " + string.Join(", ", clips) + "; tool: " + string.Join(", ", tools) + "; effects: " + string.Join(", ", effects));
+        }
         var hud = Find<Hud>();
         if (hud != null)
             text.AppendLine("hearts: " + hud.transform.Cast<Transform>().Count(t => t.GetComponent<Collectable>() != null));
         var ahead = Engine.SceneObjects
             .Where(g => Seen.Contains(g.tag) && g.activeInHierarchy && g.collider != null && g.collider.enabled)
             .Select(g => new { g, z = g.transform.position.z - robot.z })
-            .Where(a => a.z > -0.5f && a.z < 30).OrderBy(a => a.z).Take(12)
-            .Select(a => string.Format(CultureInfo.InvariantCulture, "{0} lane {1} at {2:F1}", a.g.tag == "Obstacle" ? a.g.name.Replace("(Clone)", "") : a.g.tag,
-                Math.Round(a.g.transform.position.x / Assets.LaneWidth), a.z));
+            .Where(a => a.z > -0.5f && a.z < 30).OrderBy(a => a.z)
+            .GroupBy(a => string.Format(CultureInfo.InvariantCulture, "{0} lane {1}", a.g.tag == "Obstacle" ? a.g.name.Replace("(Clone)", "") : a.g.tag,
+                Math.Round(a.g.transform.position.x / Assets.LaneWidth)))
+            .Select(g => g.Key + " at " + string.Join(" ", g.Select(a => a.z.ToString("F1", CultureInfo.InvariantCulture))));
         text.AppendLine("ahead: " + string.Join("; ", ahead));
         if (PauseMenu.IsPause)
             text.AppendLine("paused");
-        if (global::Hud.IsHidden)
+        if (hud != null && !hud.ScoreMesh.renderer.enabled)
             text.AppendLine("HUD hidden");
         var fade = Find<CameraFade>();
         if (fade != null)

@@ -1,9 +1,11 @@
 // One run of the game as the host joins it, in its own load context so that the game's statics start
 // fresh, with its own PlayerPrefs file. Commands are the host's typed commands.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
+using System.Text.RegularExpressions;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -15,10 +17,12 @@ namespace Tests
         readonly Context context = new Context();
         readonly StringWriter output = new StringWriter();
         readonly dynamic session;
-        public readonly string Prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+        public readonly string Prefs;
 
-        public Run()
+        // A new player, or one who played before with the given PlayerPrefs file.
+        public Run(string prefs = null)
         {
+            Prefs = prefs ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
             Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Prefs);
             session = Activator.CreateInstance(Load("Host").GetType("Session"), output, false);
             session.Start();
@@ -67,6 +71,63 @@ namespace Tests
         public object Call(string type, string method, params object[] args)
         {
             return Type(type).GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, args);
+        }
+
+        // The scene's single object of that type.
+        public dynamic Instance(string type)
+        {
+            return Static(type, "Instance");
+        }
+
+        // Batteries for the player, saved through the game's own code.
+        public void Earn(int coins)
+        {
+            Type("UserData").GetProperty("Coins").SetValue(null, coins);
+            Call("UserData", "Save");
+        }
+
+        // A named player: without a name the menu starts the player's data afresh.
+        public void Named()
+        {
+            SetStatic("UserData", "playerName", "Ada");
+            Call("UserData", "Save");
+        }
+
+        // Starts a level with the first robot from the menu's robot panel, with a fixed track.
+        public void Play(int level)
+        {
+            SetStatic("WorldManager", "Random", new Random(7));
+            Do("tap RobotsButton", "wait 1", "tap Play" + level, "wait 3");
+        }
+
+        // Lays the track from here on out of one kind of piece, with no power-ups or towers, through
+        // the world's own debug switches.
+        public dynamic Track(int piece)
+        {
+            dynamic world = Instance("WorldManager");
+            world.Debug_IsDefaultPrefabEnabled = true;
+            world.Debug_DefaultPrefabNum = piece;
+            world.PowerUpManager.Probability = 0f;
+            world.PowerUpManager.IsTowerSpawn = false;
+            world.Debug_ResetMap = true;
+            Do("wait 0.1");
+            return world;
+        }
+
+        public int Lane { get { return int.Parse(Regex.Match(Screen, "robot: lane (-?\\d+)").Groups[1].Value); } }
+
+        // Moves the robot into the lane of the nearest thing of that kind ahead, as a player reading
+        // the screen would, and tells how far ahead it was.
+        public float Steer(string thing)
+        {
+            var seen = Regex.Match(Screen, "ahead: .*?" + thing + " lane (-?\\d+) at ([\\d.]+)");
+            for (int wait = 0; wait < 25 && !seen.Success; wait++)
+                seen = Regex.Match(Do("wait 0.2", "screen"), "ahead: .*?" + thing + " lane (-?\\d+) at ([\\d.]+)");
+            Xunit.Assert.True(seen.Success, thing + " is not ahead:\n" + Screen);
+            int lane = int.Parse(seen.Groups[1].Value);
+            for (int now = Lane; now != lane; now += Math.Sign(lane - now))
+                Do(lane > now ? "swipe right" : "swipe left", "wait 0.3");
+            return float.Parse(seen.Groups[2].Value, CultureInfo.InvariantCulture);
         }
 
         public void Dispose()

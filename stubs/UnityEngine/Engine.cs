@@ -212,6 +212,9 @@ namespace UnityEngine
 
         static void Wake(Component c)
         {
+            var particles = c as ParticleSystem;
+            if (particles != null && particles.playOnAwake)
+                particles.Play();
             var b = c as Behaviour;
             if (b == null)
                 return;
@@ -240,6 +243,11 @@ namespace UnityEngine
                 bool now = objects[i].activeInHierarchy;
                 if (now == before[i])
                     continue;
+                foreach (var particles in objects[i].components.OfType<ParticleSystem>())
+                    if (!now)
+                        particles.Stop();
+                    else if (particles.playOnAwake)
+                        particles.Play();
                 foreach (var b in objects[i].components.OfType<Behaviour>().ToList())
                 {
                     if (now && !b.awake)

@@ -256,22 +256,31 @@ namespace UnityEngine
 
     public sealed class Transform : Component, IEnumerable
     {
+        // Any change to any transform moves this on, so the world matrices kept since are stale.
+        static int changes;
+        [NonSerialized] int keptAt = -1;
+        [NonSerialized] Matrix4x4 kept;
         [NonSerialized] Transform parentTransform;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
         Vector3 ownLocalPosition;
         Quaternion ownLocalRotation = Quaternion.identity;
         Vector3 ownLocalScale = Vector3.one;
 
-        public Vector3 localPosition { get { return ownLocalPosition; } set { ownLocalPosition = value; } }
-        public Quaternion localRotation { get { return ownLocalRotation; } set { ownLocalRotation = value; } }
-        public Vector3 localScale { get { return ownLocalScale; } set { ownLocalScale = value; } }
+        public Vector3 localPosition { get { return ownLocalPosition; } set { ownLocalPosition = value; changes++; } }
+        public Quaternion localRotation { get { return ownLocalRotation; } set { ownLocalRotation = value; changes++; } }
+        public Vector3 localScale { get { return ownLocalScale; } set { ownLocalScale = value; changes++; } }
 
         public Matrix4x4 localToWorldMatrix
         {
             get
             {
-                var local = Matrix4x4.TRS(ownLocalPosition, ownLocalRotation, ownLocalScale);
-                return parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
+                if (keptAt != changes)
+                {
+                    var local = Matrix4x4.TRS(ownLocalPosition, ownLocalRotation, ownLocalScale);
+                    kept = parentTransform == null ? local : parentTransform.localToWorldMatrix * local;
+                    keptAt = changes;
+                }
+                return kept;
             }
         }
 
@@ -280,13 +289,13 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return parentTransform == null ? ownLocalPosition : parentTransform.localToWorldMatrix.MultiplyPoint(ownLocalPosition); }
-            set { ownLocalPosition = parentTransform == null ? value : parentTransform.worldToLocalMatrix.MultiplyPoint(value); }
+            set { localPosition = parentTransform == null ? value : parentTransform.worldToLocalMatrix.MultiplyPoint(value); }
         }
 
         public Quaternion rotation
         {
             get { return parentTransform == null ? ownLocalRotation : parentTransform.rotation * ownLocalRotation; }
-            set { ownLocalRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+            set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
 
         public Vector3 lossyScale
@@ -307,12 +316,13 @@ namespace UnityEngine
                 if (parentTransform != null)
                     parentTransform.children.Remove(this);
                 parentTransform = value;
+                changes++;
                 if (value != null)
                     value.children.Add(this);
                 position = p;
                 rotation = r;
                 Vector3 ps = value == null ? Vector3.one : value.lossyScale;
-                ownLocalScale = new Vector3(Divide(s.x, ps.x), Divide(s.y, ps.y), Divide(s.z, ps.z));
+                localScale = new Vector3(Divide(s.x, ps.x), Divide(s.y, ps.y), Divide(s.z, ps.z));
             }
         }
 
@@ -320,6 +330,7 @@ namespace UnityEngine
 
         internal void SetParentLocal(Transform value)
         {
+            changes++;
             parentTransform = value;
             if (value != null)
                 value.children.Add(this);
@@ -327,6 +338,7 @@ namespace UnityEngine
 
         internal void Detach()
         {
+            changes++;
             if (parentTransform != null)
                 parentTransform.children.Remove(this);
             parentTransform = null;
@@ -355,7 +367,7 @@ namespace UnityEngine
 
         public void Rotate(float x, float y, float z)
         {
-            ownLocalRotation = ownLocalRotation * Quaternion.Euler(x, y, z);
+            localRotation = ownLocalRotation * Quaternion.Euler(x, y, z);
         }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
@@ -383,6 +395,7 @@ namespace UnityEngine
             foreach (var pair in map.ToList())
                 if (pair.Key is Component)
                     CopyFields(pair.Key, pair.Value, map);
+            copy.transform.localPosition = copy.transform.localPosition;
             if (position.HasValue)
                 copy.transform.position = position.Value;
             if (rotation.HasValue)

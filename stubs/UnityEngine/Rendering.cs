@@ -109,9 +109,10 @@ namespace UnityEngine
             }
         }
 
+        // Only an object with scripts can hear that its renderer came into or went out of view.
         internal static void UpdateVisibility()
         {
-            foreach (Renderer r in Engine.FindComponents(typeof(Renderer)).ToList())
+            foreach (Renderer r in Engine.FindComponents(typeof(Renderer)).Where(c => c.gameObject.components.Any(b => b is MonoBehaviour)).ToList())
             {
                 bool now = r.isVisible;
                 if (now == r.wasVisible)
@@ -241,10 +242,20 @@ namespace UnityEngine
             for (int i = 0; i < 8; i++)
                 corners[i] = ToLocal(new Vector3((i & 1) == 0 ? box.min.x : box.max.x, (i & 2) == 0 ? box.min.y : box.max.y, (i & 4) == 0 ? box.min.z : box.max.z));
             float tx = Tangent * aspect, ty = Tangent;
-            Func<Func<Vector3, bool>, bool> allOutside = test => corners.All(test);
-            return !(allOutside(c => c.z < nearClipPlane) || allOutside(c => c.z > farClipPlane)
-                     || allOutside(c => c.x < -c.z * tx) || allOutside(c => c.x > c.z * tx)
-                     || allOutside(c => c.y < -c.z * ty) || allOutside(c => c.y > c.z * ty));
+            for (int side = 0; side < 6; side++)
+            {
+                bool allOutside = true;
+                foreach (var c in corners)
+                {
+                    float limit = side == 0 ? nearClipPlane : side == 1 ? farClipPlane : side < 4 ? c.z * tx : c.z * ty;
+                    float value = side < 2 ? c.z : side < 4 ? c.x : c.y;
+                    bool outside = side == 0 ? value < limit : side == 1 ? value > limit : side % 2 == 0 ? value < -limit : value > limit;
+                    allOutside &= outside;
+                }
+                if (allOutside)
+                    return false;
+            }
+            return true;
         }
     }
 
