@@ -284,6 +284,10 @@ public class Session
         text.AppendLine("texts:");
         foreach (var row in texts)
             text.AppendLine("  " + string.Join(" | ", row.OrderBy(t => t.at.x).Select(t => t.text.Replace("\n", " / "))));
+        var buttons = Engine.SceneObjects.Where(g => g.activeInHierarchy && g.collider != null && g.collider.enabled
+                && (g.GetComponent<Touchable>() != null || g.layer == LevelScene.TouchLayer) && Place(g.name) != null).Select(g => g.name).ToList();
+        if (buttons.Count > 0)
+            text.AppendLine("buttons: " + string.Join(", ", buttons));
         var labels = Engine.Labels.Where(l => l.Key.x < UnityEngine.Screen.width && l.Key.x + l.Key.width > 0 && l.Key.y < UnityEngine.Screen.height && l.Key.y + l.Key.height > 0).ToList();
         if (labels.Count > 0)
             text.AppendLine("labels: " + string.Join(", ", labels.Select(l => string.Format(CultureInfo.InvariantCulture, "\"{0}\" at {1:F0},{2:F0}", l.Value, l.Key.x, l.Key.y))));

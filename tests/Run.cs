@@ -44,6 +44,9 @@ namespace Tests
 
         public string Screen { get { return (string)session.Screen(); } }
 
+        // What the game printed since the last commands.
+        public string Printed { get { return output.ToString(); } }
+
         public bool TapAt(string name, float dx, float dy)
         {
             return session.TapAt(name, dx, dy);
@@ -71,6 +74,13 @@ namespace Tests
         public object Call(string type, string method, params object[] args)
         {
             return Type(type).GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, args);
+        }
+
+        // A value of one of the game's or the engine's types.
+        public dynamic New(string type, params object[] args)
+        {
+            var t = Type(type);
+            return t.IsEnum ? Enum.Parse(t, (string)args[0]) : Activator.CreateInstance(t, args);
         }
 
         // The scene's single object of that type.
