@@ -163,13 +163,17 @@ class Assets
         }
     }
 
+    static void Ground(Transform piece, float length)
+    {
+        Make.Box("Ground", piece, new Vector3(0, -0.5f, 0), new Vector3(4, 1, length)).AddComponent<BoxCollider>().size = new Vector3(4, 1, length);
+    }
+
     // Pieces 20 long and one cell wide: plain, a low barrier, a wall and a high bar, a tower spot.
     PrefabPrototype Piece(int kind)
     {
         var root = Make.Node("Piece" + kind, null, 0, 0, 0);
         Spline(root.transform, PieceLength);
-        Make.Box("Ground", root.transform, new Vector3(0, -0.5f, 0), new Vector3(4, 1, PieceLength))
-            .AddComponent<BoxCollider>().size = new Vector3(4, 1, PieceLength);
+        Ground(root.transform, PieceLength);
         var collectables = Make.Node("Collectable", root.transform, 0, 0, 0);
         collectables.AddComponent<CollectableGenerator>().CoinPrefab = Coin;
         if (kind == 0)
@@ -205,6 +209,7 @@ class Assets
         Make.Animate(tunnel, Make.Clip("Take 001", 4, WrapMode.Loop));
         tunnel.AddComponent<BonusLevelController>();
         Spline(root.transform, 19.6f);
+        Ground(root.transform, 19.6f);
         var collectables = Make.Node("Collectable", root.transform, 0, 0.6f, -9.8f);
         var generator = collectables.AddComponent<CollectableGenerator>();
         generator.CoinPrefab = Coin;

@@ -327,7 +327,7 @@ public class Session
             var clips = manager.chosenCharacter.GetComponent<Animation>().Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name);
             var tools = new[] { manager.JetPackTool, manager.MotorTool }.Where(t => t.gameObject.activeInHierarchy).Select(t => t.name);
             var effects = manager.GetComponentsInChildren<ParticleSystem>().Where(p => p.isPlaying).Select(p => p.name)
-                .Concat(new[] { manager.TrailLeft, manager.TrailRigt }.Where(t => t.activeInHierarchy).Select(t => t.name));
+                .Concat(new[] { manager.TrailLeft, manager.TrailRigt, manager.Ufo, manager.SpaceUfo }.Where(t => t.activeInHierarchy).Select(t => t.name));
             text.AppendLine("clip: " + string.Join(", ", clips) + "; tool: " + string.Join(", ", tools) + "; effects: " + string.Join(", ", effects));
         }
         var hud = Find<Hud>();

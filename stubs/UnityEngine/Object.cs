@@ -491,7 +491,7 @@ namespace UnityEngine
                 copy = list;
                 return true;
             }
-            if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type))
+            if (Serialized(type))
             {
                 copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
                 CopyFields(value, copy, map);
@@ -515,10 +515,16 @@ namespace UnityEngine
                     f.SetValue(target, string.Empty);
                 else if (t.IsArray)
                     f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && !t.IsAbstract
-                         && t.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(t))
+                else if (Serialized(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(target, Activator.CreateInstance(t));
             }
+        }
+
+        // The game's own classes marked serializable; the framework's are not kept by the engine.
+        static bool Serialized(Type type)
+        {
+            return type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type)
+                   && !typeof(Delegate).IsAssignableFrom(type) && !type.FullName.StartsWith("System.");
         }
     }
 
