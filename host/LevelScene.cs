@@ -162,6 +162,7 @@ class LevelScene
         manager.Model = model;
         manager.Ufo = Ufo("Ufo", position.transform, 'y', 8, out manager.UfoTrail);
         manager.SpaceUfo = Ufo("SpaceUfo", position.transform, 'z', -10, out manager.SpaceUfoTrail);
+        manager.SpaceUfo.SetActive(false);
         manager.JetPackTool = Make.Box("JetPack", position.transform, new Vector3(0, 1.1f, -0.3f), new Vector3(0.4f, 0.5f, 0.2f)).transform;
         manager.MotorTool = Make.Box("Motor", position.transform, new Vector3(0, 0.2f, 0), new Vector3(0.5f, 0.3f, 1)).transform;
         manager.jetPackParticle = new[] { Make.Particles("JetPackFlame", manager.JetPackTool, 0, -0.4f, 0) };
