@@ -182,7 +182,7 @@ public class Session
     {
         var at = Place(name);
         if (at == null)
-            output.WriteLine(name + " is not on the screen");
+            output.WriteLine(Engine.SceneObjects.Any(g => g.name == name && g.activeInHierarchy) ? name + " is not on the screen" : "there is no " + name + " here");
         return at;
     }
 
