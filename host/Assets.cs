@@ -98,7 +98,7 @@ class Assets
         sweep.isTrigger = true;
         sweep.enabled = false;
         sweep.size = new Vector3(5, 2, 1);
-        wave.AddComponent<Rigidbody>().isKinematic = true;
+        wave.AddComponent<Rigidbody>();
         wave.AddComponent<WaveController>().WaveSpeed = 20;
         root.GetComponent<Collectable>().Wave = wave;
         return root;

@@ -126,7 +126,7 @@ class LevelScene
     {
         var player = Make.Node("Player", null, 0, 0, 0);
         player.layer = 2;
-        player.AddComponent<Rigidbody>().isKinematic = true;
+        player.AddComponent<Rigidbody>();
         var body = player.AddComponent<CapsuleCollider>();
         body.radius = 0.5f;
         body.height = 1.7f;

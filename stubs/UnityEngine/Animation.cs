@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 
     public struct Keyframe
     {
@@ -194,7 +194,7 @@ namespace UnityEngine
             {
                 state.time += dt * state.speed;
                 float length = state.length;
-                if (state.wrapMode == WrapMode.Loop || state.wrapMode == WrapMode.PingPong)
+                if (state.wrapMode == WrapMode.Loop)
                 {
                     if (length > 0)
                         state.time = ((state.time % length) + length) % length;

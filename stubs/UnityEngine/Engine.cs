@@ -481,13 +481,11 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get { return Engine.time - Engine.levelStart; } }
         public static float realtimeSinceStartup { get { return Engine.realtime; } }
         public static float timeScale { get { return Engine.timeScale; } set { Engine.timeScale = Math.Max(0, value); } }
-        public static int frameCount { get { return Engine.frameCount; } }
     }
 
     public static class Application
     {
         public static int loadedLevel { get { return Engine.loadedLevel; } }
-        public static string loadedLevelName { get { return Engine.LoadedSceneName; } }
 
         // Takes effect at the end of the frame.
         public static void LoadLevel(int index) { Engine.RequestLoad(index); }
@@ -513,7 +511,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }

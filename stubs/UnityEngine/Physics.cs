@@ -61,9 +61,9 @@ namespace UnityEngine
         internal override Vector3 LocalSize { get { return new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2); } }
     }
 
+    // Marks a moving body: the colliders on its object and below it belong to it.
     public class Rigidbody : Component
     {
-        public bool isKinematic;
     }
 
     public class Collision
