@@ -320,7 +320,7 @@ public class Session
         var robot = move.transform.position;
         string state = move.IsDead ? "hit" : GameManager.IsBonusLevel ? "flying in the bonus level" : move.isJumping ? "in the air" : move.isRolling ? "rolling" : "running";
         text.AppendLine(string.Format(CultureInfo.InvariantCulture, "robot: lane {0}, height {1:F2}, speed {2:F1}, {3}",
-            Math.Round(robot.x / Assets.LaneWidth), robot.y, move.speed, state));
+            (int)Math.Round(robot.x / Assets.LaneWidth), robot.y, move.speed, state));
         var manager = Find<CharacterManager>();
         if (manager != null && manager.chosenCharacter != null)
         {
@@ -338,7 +338,7 @@ public class Session
             .Select(g => new { g, z = g.transform.position.z - robot.z })
             .Where(a => a.z > -0.5f && a.z < 30).OrderBy(a => a.z)
             .GroupBy(a => string.Format(CultureInfo.InvariantCulture, "{0} lane {1}", a.g.tag == "Obstacle" ? a.g.name.Replace("(Clone)", "") : a.g.tag,
-                Math.Round(a.g.transform.position.x / Assets.LaneWidth)))
+                (int)Math.Round(a.g.transform.position.x / Assets.LaneWidth)))
             .Select(g => g.Key + " at " + string.Join(" ", g.Select(a => a.z.ToString("F1", CultureInfo.InvariantCulture))));
         text.AppendLine("ahead: " + string.Join("; ", ahead));
         if (PauseMenu.IsPause)
