@@ -147,7 +147,8 @@ namespace UnityEngine
                 }
             var ended = touching.Where(p => !now.Contains(p) && p.Key && p.Value).ToList();
             var contacts = now.Select(p => new { p, message = touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter" })
-                .Concat(ended.Select(p => new { p, message = "OnTriggerExit" })).ToList();
+                .Concat(ended.Select(p => new { p, message = "OnTriggerExit" }))
+                .OrderBy(c => c.p.Key.id).ThenBy(c => c.p.Value.id).ToList();
             touching = now;
             foreach (var contact in contacts)
             {
