@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Log, Exception }
 
     public static class Engine
     {
@@ -54,12 +54,6 @@ namespace UnityEngine
         public static void RegisterScene(int index, string name, Action build)
         {
             scenes[index] = new KeyValuePair<string, Action>(name, build);
-        }
-
-        public static void SetScreenSize(int width, int height)
-        {
-            screenWidth = width;
-            screenHeight = height;
         }
 
         public static void NameLayer(int layer, string name)
