@@ -108,9 +108,9 @@ class MenuScene
         return bar;
     }
 
-    T Next<T>(string name, Transform panel, float x, float y, string label, MenuElement next) where T : MenuNextElement
+    MenuNextElement Next(string name, Transform panel, float x, float y, string label, MenuElement next)
     {
-        var button = Make.Button<T>(name, panel, x, y, label);
+        var button = Make.Button<MenuNextElement>(name, panel, x, y, label);
         button.nextElement = next;
         return button;
     }
@@ -127,7 +127,7 @@ class MenuScene
         board.RoboInfoCost = Make.Text("RobotPrice", go.transform, new Vector3(3, 0, 0), string.Empty);
         board.Background = Make.Box("BuyBackground", go.transform, new Vector3(2, 0, 0.1f), new Vector3(4, 1, 0)).renderer;
         var buttons = Make.Node("Buttons", go.transform, 0, 0, 0);
-        Next<MenuNextElement>("BoardShop", buttons.transform, 7.5f, 0, "Shop", null);
+        Next("BoardShop", buttons.transform, 7.5f, 0, "Shop", null);
         return go;
     }
 
@@ -135,7 +135,7 @@ class MenuScene
     {
         string[] labels = { "Play", "Robots", "Shop", "Achievements", "Options", "Facebook", "Share", "New Player" };
         for (int i = 0; i < targets.Length; i++)
-            Next<MenuNextElement>(labels[i].Replace(" ", "") + "Button", root.transform, -6 + 4 * (i % 4), 2.5f - 2 * (i / 4), labels[i], targets[i]);
+            Next(labels[i].Replace(" ", "") + "Button", root.transform, -6 + 4 * (i % 4), 2.5f - 2 * (i / 4), labels[i], targets[i]);
         board.transform.FindChild("Buttons").GetChild(0).GetComponent<MenuNextElement>().nextElement = targets[2];
 
         var hideBar = Make.Button<MenuButtonHideBar>("HideBarButton", root.transform, -6, -1.5f, "Bar");
@@ -357,7 +357,7 @@ class MenuScene
     void Facebook(MenuElement panel, MenuElement leaderboards, ScoreScript score)
     {
         Make.Button<Login>("FacebookLogin", panel.transform, -3, 0, "Log in").score = score;
-        Next<MenuNextElement>("LeaderboardsButton", panel.transform, 3, 0, "Scores", leaderboards);
+        Next("LeaderboardsButton", panel.transform, 3, 0, "Scores", leaderboards);
     }
 
     void Leaderboards(MenuElement panel)
