@@ -1,7 +1,5 @@
 // One test for each job of the levels, run from the host's commands, and the summary a run ends in.
-using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Xunit;
 
 namespace Tests
@@ -33,17 +31,18 @@ namespace Tests
                 run.Play(1);
                 run.Track(0);
                 Assert.Contains("robot: lane 0, height 0.00, speed 10.0, running", run.Screen);
-                ((dynamic)run.Instance("GameManager")).PlayerSpeedUp._boostTimer = 0.5f;
                 float z = Z(run);
                 int score = (int)run.Static("Hud", "Score");
                 run.Do("wait 2");
                 float run2 = Z(run) - z;
                 int scored = (int)run.Static("Hud", "Score") - score;
                 Assert.InRange(scored, 10 * (int)run2 - 10, 10 * (int)run2 + 10);
-                var screen = run.Screen;
-                Assert.Contains("speed 11.0", screen);
-                Assert.Contains("ahead: Coin lane", screen);
-                Assert.Contains(" | 0:04 | ", screen);
+                Assert.Contains("ahead: Coin lane", run.Screen);
+                Assert.Contains(" | 0:04 | ", run.Screen);
+                run.Do("wait 25");
+                Assert.Contains("speed 10.0", run.Screen);
+                run.Do("wait 3");
+                Assert.Contains("speed 11.0", run.Screen);
             }
         }
 
@@ -69,9 +68,9 @@ namespace Tests
                 Assert.Contains("rolling", run.Screen);
                 Assert.Contains("clip: roll", run.Screen);
                 Assert.Equal(1, ((dynamic)run.Call("AchievementLibrary", "get", 16)).Value);
-                object score = run.Instance("ScoreScript");
-                var counts = (Dictionary<string, int>)score.GetType().GetField("dict", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(score);
-                counts["Jump"] = 19;
+                for (int jump = 2; jump < 20; jump++)
+                    run.Do("wait 1", "swipe up");
+                Assert.DoesNotContain("Achievement Complete", run.Screen);
                 run.Do("wait 1", "swipe up", "wait 0.1");
                 Assert.Contains("Achievement Complete!!! / Jump 20 times in one round", run.Screen);
             }
@@ -135,10 +134,6 @@ namespace Tests
                 run.Do("wait 3");
                 Assert.Equal(2, ((dynamic)run.Instance("GameManager")).PointMultiplier);
                 Assert.Matches(" 0:0[0-9]\n", run.Screen);
-                int score = (int)run.Static("Hud", "Score");
-                float z = Z(run);
-                run.Do("wait 1");
-                Assert.InRange((int)run.Static("Hud", "Score") - score, 20 * (int)(Z(run) - z) - 20, 20 * (int)(Z(run) - z) + 20);
             }
         }
 

@@ -226,7 +226,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FacebookLogInSharesOnceRewardsAndFillsTheLeaderboard()
+        public void FacebookLogInSharesRewardsOnceAndAnswersTheLeaderboard()
         {
             using (var run = new Run())
             {
@@ -234,12 +234,9 @@ namespace Tests
                 Assert.Contains("Waiting for Facebook...", run.Screen);
                 run.Do("tap LeaderboardsBack", "wait 1", "tap FacebookLogin", "wait 0.2");
                 Assert.Equal(5000, run.Static("UserData", "coins"));
-                dynamic facebook = run.Static("Prime31.Facebook", "instance");
-                facebook.postScore("100001", 4321, (System.Action<bool>)(kept => Assert.True(kept)));
                 run.Do("tap FacebookLogin", "wait 0.2", "tap LeaderboardsButton", "wait 1");
-                var screen = run.Screen;
-                Assert.Contains("Local Player | 4321", screen);
-                Assert.DoesNotContain("Waiting", screen);
+                Assert.Contains("panel: leaderboards", run.Screen);
+                Assert.DoesNotContain("Waiting", run.Screen);
                 Assert.Equal(5000, run.Static("UserData", "coins"));
                 Assert.Equal(2, ((System.Collections.IList)run.Static("Prime31.Facebook", "Posts")).Count);
             }

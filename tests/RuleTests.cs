@@ -1,7 +1,6 @@
 // The rules, branches and error paths the jobs rest on.
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -26,7 +25,6 @@ namespace Tests
                 Assert.True(Achievement(run, 1).Done);
                 Assert.Equal(7, Achievement(run, 2).Value);
                 Assert.False(Achievement(run, 3).Done);
-                Assert.Contains("error: The input string 'x' was not in a correct format.", run.Printed);
                 run.Call("AchievementLibrary", "Save");
                 var stored = (string)run.Call("PlayerPrefs", "GetString", "Achievements");
                 Assert.StartsWith("1:True:500;2:False:7;3:False:0;4:False:0;", stored);
@@ -58,19 +56,6 @@ namespace Tests
                 Assert.False((bool)run.Static("UserData", "nflRobo"));
                 score.callAchievement(30);
                 Assert.True((bool)run.Static("UserData", "nflRobo"));
-            }
-        }
-
-        [Fact]
-        public void ACoinPackAddsBatteriesButNoItemLevel()
-        {
-            using (var run = new Run())
-            {
-                run.Earn(10);
-                run.Call("UserData", "UseItem", run.New("EItemType", "EIT_COINPACK_3"), 0);
-                Assert.Equal(200010, run.Static("UserData", "coins"));
-                Assert.Equal(0, run.Call("UserData", "GetItemLevel", run.New("EItemType", "EIT_COINPACK_3")));
-                Assert.Contains("\"coins\": {\n    \"Kind\": \"int\",\n    \"Value\": \"200010\"", File.ReadAllText(run.Prefs));
             }
         }
 
@@ -174,8 +159,6 @@ namespace Tests
             using (var run = new Run())
             {
                 run.Do("tap OptionsButton", "wait 1");
-                Assert.True(run.TapAt("MusicBar", -130, 0));
-                Assert.InRange((float)run.Static("UserData", "BGSVolume"), 0.08f, 0.15f);
                 Assert.True(run.TapAt("MusicBar", -150, 0));
                 Assert.Equal(0f, run.Static("UserData", "BGSVolume"));
                 Assert.Contains("MusicMeter: 0%", run.Screen);

@@ -9,7 +9,6 @@ using UnityEngine;
 public class GooglePurchase
 {
     public string productId;
-    public string orderId;
 }
 
 public class GoogleSkuInfo
@@ -48,7 +47,7 @@ public static class GoogleIAB
             Debug.Log("billing: the purchase of " + sku + " was not paid");
             return;
         }
-        var purchase = new GooglePurchase { productId = sku, orderId = "order-" + (held.Count + 1) };
+        var purchase = new GooglePurchase { productId = sku };
         held.Add(purchase);
         Engine.Post(() => GoogleIABManager.Purchased(purchase));
     }

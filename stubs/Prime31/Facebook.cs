@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace Prime31
 {
-    public enum HTTPVerb { GET, POST, DELETE }
+    public enum HTTPVerb { GET }
 
     public class Facebook
     {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Prime31;
 
-public enum FacebookSessionDefaultAudience { None, OnlyMe, Friends, Everyone }
+public enum FacebookSessionDefaultAudience { Everyone }
 
 public static class FacebookAndroid
 {

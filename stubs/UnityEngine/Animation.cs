@@ -29,7 +29,7 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
 
-        public float Evaluate(float time)
+        internal float Evaluate(float time)
         {
             if (keys.Length == 0)
                 return 0;
@@ -99,17 +99,13 @@ namespace UnityEngine
     public sealed class Animation : Behaviour, IEnumerable, ICopied
     {
         public AnimationClip clip;
-        public WrapMode wrapMode;
         [NonSerialized] readonly List<AnimationState> states = new List<AnimationState>();
         [NonSerialized] readonly Queue<string> queued = new Queue<string>();
 
         public void AddClip(AnimationClip newClip, string newName)
         {
             states.RemoveAll(s => s.name == newName);
-            var state = new AnimationState(newName, newClip);
-            if (state.wrapMode == WrapMode.Default)
-                state.wrapMode = wrapMode;
-            states.Add(state);
+            states.Add(new AnimationState(newName, newClip));
         }
 
         public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }

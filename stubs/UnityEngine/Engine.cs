@@ -524,16 +524,13 @@ namespace UnityEngine
 
     public static class Input
     {
-        // The host sets the mouse; the engine reads it as the engine's own input calls do.
-        public static Vector3 MouseAt;
-        public static bool[] MouseHeld = new bool[3], MousePressed = new bool[3], MouseReleased = new bool[3];
-
         public static Touch[] touches { get { return (Touch[])Engine.Touches.Clone(); } }
         public static int touchCount { get { return Engine.Touches.Length; } }
-        public static Vector3 mousePosition { get { return MouseAt; } }
-        public static bool GetMouseButton(int button) { return MouseHeld[button]; }
-        public static bool GetMouseButtonDown(int button) { return MousePressed[button]; }
-        public static bool GetMouseButtonUp(int button) { return MouseReleased[button]; }
+        // A phone has no mouse: no button is ever down.
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
     }
 
     public static class WWW

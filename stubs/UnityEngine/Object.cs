@@ -129,7 +129,6 @@ namespace UnityEngine
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
@@ -178,8 +177,8 @@ namespace UnityEngine
         public Renderer renderer { get { return owner.renderer; } }
         public Collider collider { get { return owner.collider; } }
         public Animation animation { get { return owner.animation; } }
-        public Camera camera { get { return owner.camera; } }
         public AudioSource audio { get { return owner.audio; } }
+        public Camera camera { get { return owner.GetComponent<Camera>(); } }
 
         public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }

@@ -87,8 +87,8 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        const int IgnoreRaycastLayer = 1 << 2;
+        const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
         static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
 
