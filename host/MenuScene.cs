@@ -83,11 +83,12 @@ class MenuScene
         return string.Concat(System.Array.ConvertAll(name.Split('_'), w => char.ToUpper(w[0]) + w.Substring(1)));
     }
 
-    // A panel off the screen to the right, brought into view by its "show" clip.
+    // A panel off the screen to the right, brought into view by its "show" clip. Hiding one panel and
+    // showing the next fit inside the 0.75 s that a switch locks input for.
     MenuElement Panel(string name, bool mainPanel)
     {
         var go = Make.Node(name, null, Hidden, -0.7f, 10);
-        Make.Animate(go, Make.Move("show", "", 'x', Hidden, 0, 0.5f));
+        Make.Animate(go, Make.Move("show", "", 'x', Hidden, 0, 0.35f));
         var showHide = go.AddComponent<MenuShowHide>();
         showHide.animationName = "show";
         showHide.mainPanel = mainPanel;

@@ -46,6 +46,8 @@ namespace Tests
                 run.Do("drag AchievementList 0 60", "wait 1");
                 Assert.Contains("AchievementScrollBar: 0%", run.Screen);
                 Assert.Contains("3x Full upgrades", run.Screen);
+                run.Do("tap AchievementsBack", "wait 0.8", "tap FacebookButton", "wait 0.8", "tap LeaderboardsButton", "wait 0.8", "tap LeaderboardsBack", "wait 0.8", "tap FacebookBack", "wait 0.8");
+                Assert.Contains("panel: root", run.Screen);
             }
         }
 
@@ -121,14 +123,19 @@ namespace Tests
                 Assert.Contains("BonusTime/BonusTimeMarker1", screen);
                 Assert.Equal(1, run.Static("UserData", "upgradeLevel_bonusLevel"));
                 Assert.Equal(1, ((dynamic)run.Call("AchievementLibrary", "get", 28)).Value);
-                run.Do("tap BonusTime", "tap BonusTime", "tap BonusTime", "tap BonusTime", "tap BonusTime", "wait 0.1");
+                run.Do("tap BonusTime", "tap BonusTime", "tap BonusTime", "wait 0.1");
+                Assert.Equal(3, run.Static("UserData", "upgradeLevel_bonusLevel"));
+                Assert.Contains("Batteries: | 6000", run.Screen);
+                Assert.Contains("\n  16000\n", run.Screen);
+                run.Earn(60000);
+                run.Do("tap BonusTime", "tap BonusTime", "wait 0.1");
                 Assert.Equal(5, run.Static("UserData", "upgradeLevel_bonusLevel"));
                 Assert.Contains("BonusTime/shop_active_bar", run.Screen);
                 Assert.True(((dynamic)run.Call("AchievementLibrary", "get", 29)).Done);
                 run.Do("tap AquaGear", "wait 0.1");
                 Assert.Equal(1, run.Static("UserData", "Level2unLocked"));
                 Assert.Contains("AquaGear/shop_active_bar", run.Screen);
-                Assert.Contains("Batteries: | 5000", run.Screen);
+                Assert.Contains("Batteries: | 7000", run.Screen);
                 run.Do("tap ShopScrollForward", "wait 1.1", "tap ShopScrollForward", "wait 1.1", "tap ShopScrollForward");
                 Assert.Contains("CoinPack4", run.Screen);
                 Assert.DoesNotContain("AquaGear", run.Screen);
@@ -210,6 +217,7 @@ namespace Tests
         {
             using (var run = new Run())
             {
+                run.Named();
                 run.Do("tap OptionsButton", "wait 1", "tap MusicBar", "tap Mute", "tap DeviceAccelerometer", "wait 0.1");
                 var screen = run.Screen;
                 Assert.Contains("MusicMeter: 50%", screen);
@@ -218,6 +226,17 @@ namespace Tests
                 Assert.Equal(0.5f, run.Static("UserData", "BGSVolume"));
                 Assert.Equal(0f, run.Static("AudioListener", "volume"));
                 Assert.Contains("\"deviceMode\": {\n    \"Kind\": \"int\",\n    \"Value\": \"1\"", File.ReadAllText(run.Prefs));
+                run.Do("drag MusicBar -60 0", "wait 0.1");
+                Assert.InRange((float)run.Static("UserData", "BGSVolume"), 0.25f, 0.4f);
+                Assert.DoesNotContain("MusicMeter: 50%", run.Screen);
+                using (var again = new Run(run.Prefs))
+                {
+                    again.Do("tap OptionsButton", "wait 1");
+                    Assert.Contains("Mute: SoundOff", again.Screen);
+                    again.Do("tap Mute", "wait 0.1");
+                    Assert.Contains("Mute: SoundOn", again.Screen);
+                    Assert.Equal(1f, again.Static("UserData", "SFXVolume"));
+                }
                 run.Do("tap Mute", "tap Reset", "wait 1");
                 Assert.Contains("panel: root", run.Screen);
                 Assert.Equal(1f, run.Static("UserData", "BGSVolume"));

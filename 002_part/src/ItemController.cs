@@ -178,7 +178,8 @@ public class ItemController : MenuButton
     private void Buy()
     {
         Debug.Log("buy Enter");
-        if (Cost > UserData.coins || IsLocked)
+        int price = ItemMaxLevel > 0 ? Cost * (int)Mathf.Pow(2, itemLevel) : Cost;
+        if (price > UserData.coins || IsLocked)
         {
             return;
         }
@@ -194,7 +195,7 @@ public class ItemController : MenuButton
             }
 
         }
-        UserData.coins -= Cost;
+        UserData.coins -= price;
         Debug.Log("Buying1: " + ((int)itemType - 2000));
         if (itemType == EItemType.EIT_COINPACK_1 || itemType == EItemType.EIT_COINPACK_2 || itemType == EItemType.EIT_COINPACK_3 || itemType == EItemType.EIT_COINPACK_4)
         {

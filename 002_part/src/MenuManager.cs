@@ -127,7 +127,7 @@ public class MenuManager : SingletonBehaviour<MenuManager>
 		// Input is locked for 0.75 s so a second touch cannot start another switch mid-animation.
 		TalvemexInputManager.LockAllItemForTime(0.75f);
 
-        next.previous = ActiveElement;
+        if (type == ESoundType.EST_NEXT) next.previous = ActiveElement;
         // ActiveElement is still the old panel while both animations run.
         ActiveElement.menuShowHide.Hide(() => next.menuShowHide.Show(() => ActiveElement = next));
 		

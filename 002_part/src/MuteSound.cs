@@ -25,6 +25,7 @@ public class MuteSound : MenuButton {
 
     void Mute(bool mute)
     {
+        isMuted = mute;
         if (!mute)
         {
             // Muting works on the global listener volume; the sound volume is saved as just 0 or

@@ -37,7 +37,7 @@ public class soundBar : MenuButton {
 	}
 
     /// <summary>
-    /// Holding moves the bar as a touch does, but only a touch in its Began phase is used.
+    /// Holding or dragging moves the bar as a touch does.
     /// </summary>
     public override void OnHold()
     {
@@ -51,7 +51,7 @@ public class soundBar : MenuButton {
 		if(Input.touches.Length > 0)
 		{
 			Touch touch = Input.touches[0];
-			if(touch.phase == TouchPhase.Began)
+			if(touch.phase != TouchPhase.Ended)
 			{
 				touchPosition = touch.position;
 				tups = true;
