@@ -1,4 +1,5 @@
 // One test for each job of the levels, run from the host's commands, and the summary a run ends in.
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -99,6 +100,15 @@ namespace Tests
             }
         }
 
+        // Adds the coins taken so far, hidden with their collider off, to those already seen gone.
+        static int Gone(Run run, HashSet<object> gone)
+        {
+            foreach (dynamic coin in (System.Array)run.Call("UnityEngine.Object", "FindObjectsOfType", run.Type("Collectable")))
+                if (coin.tag == "Coin" && !coin.collider.enabled)
+                    gone.Add(coin);
+            return gone.Count;
+        }
+
         [Fact]
         public void CoinsTakenRaiseTheCounterAndTheBatteryAchievements()
         {
@@ -112,6 +122,20 @@ namespace Tests
                 Assert.InRange(coins - before, 8, 12);
                 Assert.Contains("\n  " + coins + "\n", run.Screen);
                 Assert.Equal(coins, ((dynamic)run.Call("AchievementLibrary", "get", 1)).Value);
+                var gone = new HashSet<object>();
+                int seen = Gone(run, gone);
+                for (int change = 0; change < 2; change++)
+                {
+                    run.Do(run.Lane < 1 ? "swipe right" : "swipe left", "wait 0.3");
+                    Gone(run, gone);
+                    run.Steer("Coin");
+                    for (int i = 0; i < 10; i++)
+                    {
+                        run.Do("wait 0.05");
+                        Gone(run, gone);
+                    }
+                }
+                Assert.Equal(gone.Count - seen, (int)run.Static("Hud", "Coins") - coins);
             }
         }
 
@@ -189,6 +213,9 @@ namespace Tests
                 Assert.Contains("height 0.60", screen);
                 Assert.Matches(" 0:0[0-9]\n", screen);
                 Assert.Contains("Coin lane", screen);
+                int coins = (int)run.Static("Hud", "Coins");
+                run.Do("wait 1");
+                Assert.True((int)run.Static("Hud", "Coins") > coins);
                 run.Do("swipe up", "wait 0.5");
                 Assert.Contains("height 1.60", run.Screen);
                 run.Do("wait 8");

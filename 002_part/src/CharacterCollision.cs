@@ -2,9 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Sits on the "Player" object. The parts under "Triggers" report their contacts here by part name:
-/// an obstacle sets the flag of the part that touched it, until PlayerMove reads the flags and
-/// cleans them each frame, and a pickup is taken once, on its first contact.
+/// Sits on the "Player" object. The parts under "Triggers" report their contacts here by part name,
+/// and this object's own collider, the robot's body, reports under its own name: an obstacle sets
+/// the flag of the part that touched it, until PlayerMove reads the flags and cleans them each frame,
+/// and a pickup is taken once, on its first contact, whether a part or the body touched it.
 /// </summary>
 public class CharacterCollision : SingletonBehaviour<CharacterCollision>
 {
@@ -29,6 +30,11 @@ public class CharacterCollision : SingletonBehaviour<CharacterCollision>
     public void OnPartCollisionStay(string part, Collider other)
     {
         OnPartCollision(part, other);
+    }
+
+    void OnTriggerEnter(Collider other)
+    {
+        OnPartCollision(name, other);
     }
 
     public void CleanCollisions()
