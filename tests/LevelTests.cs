@@ -1,6 +1,7 @@
 // One test for each job of the levels, run from the host's commands, and the summary a run ends in.
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -229,12 +230,14 @@ namespace Tests
         {
             using (var run = new Run())
             {
+                run.SetStatic("UserData", "upgradeLevel_energy", 3);
+                run.Call("UserData", "Save");
                 run.Play(1);
                 run.Track(1);
                 float shake = 0;
-                for (int i = 0; i < 200 && run.Screen.Contains("hearts: 2"); i++)
+                for (int i = 0; i < 200 && run.Screen.Contains("hearts: 5"); i++)
                     run.Do("wait 0.05");
-                Assert.Contains("LifeBar: 50%", run.Screen);
+                Assert.Contains("LifeBar: 80%", run.Screen);
                 Assert.True(((dynamic)run.Instance("Audio")).BHitSound.isPlaying);
                 for (int i = 0; i < 10; i++)
                 {
@@ -242,6 +245,17 @@ namespace Tests
                     shake = System.Math.Max(shake, System.Math.Abs((float)((dynamic)run.Static("Camera", "main")).transform.localPosition.x - (float)((dynamic)run.Instance("PlayerMove")).transform.position.x));
                 }
                 Assert.True(shake > 0.02f);
+                for (int hearts = 4; hearts > 1; hearts--)
+                {
+                    // Grazes the next low barrier's edge from the next lane, a frame later each time.
+                    run.Do("swipe right");
+                    for (int i = 0; i < 300 && !Regex.IsMatch(run.Screen, "Barrier lane 0 at [0-4]\\."); i++)
+                        run.Do("wait 0.0166");
+                    for (int frame = hearts; frame < 4; frame++)
+                        run.Do("wait 0.0166");
+                    run.Do("swipe left", "wait 0.8");
+                    Assert.Contains("hearts: " + (hearts - 1), run.Screen);
+                }
                 run.Track(2);
                 run.Steer("Wall");
                 for (int i = 0; i < 100 && !run.Screen.Contains(", hit"); i++)

@@ -125,6 +125,10 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
 
     void FixedUpdate()
     {
+        // Collision flags are cleared where the contacts come in, at the start of each physics step,
+        // so a frame between two steps still sees the last step's contacts.
+        collisions.CleanCollisions();
+
         RaycastHit hit;
         // Each ray starts 1.2 above its marker and reaches 10 units down, so ground up to 1.2
         // above the marker still counts as a hit.
@@ -1379,8 +1383,5 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
                 character.transform.position.z);
         }
 
-        // Collision flags are cleared at the end of every frame, so each frame's block checks only
-        // see contacts reported since the previous Update.
-        collisions.CleanCollisions();
     }
 }
