@@ -105,6 +105,10 @@ public class Session
             case "doubletap":
                 DoubleTap();
                 break;
+            case "tilt" when words.Length == 2 && Number(words[1], out number) && number >= -1 && number <= 1:
+                Input.acceleration = new Vector3(number, 0, -1);
+                Frame();
+                break;
             case "type" when rest.Length > 0:
                 Engine.TypedText = rest;
                 Frame();
@@ -116,7 +120,7 @@ public class Session
                 output.Write(Screen());
                 break;
             case "help":
-                output.WriteLine("tap NAME | drag NAME DX DY | swipe left|right|up|down | doubletap | type TEXT | wait SECONDS | screen | help | quit");
+                output.WriteLine("tap NAME | drag NAME DX DY | swipe left|right|up|down | doubletap | tilt X | type TEXT | wait SECONDS | screen | help | quit");
                 break;
             case "quit":
                 return false;

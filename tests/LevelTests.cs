@@ -321,6 +321,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TiltModeChangesOneLaneATiltAndTouchModeIgnoresTilts()
+        {
+            using (var run = new Run())
+            {
+                run.Do("tap OptionsButton", "wait 1", "tap DeviceAccelerometer", "tap OptionsBack", "wait 1");
+                run.Play(1);
+                run.Track(0);
+                run.Do("tilt -0.5", "wait 0.5");
+                Assert.Equal(-1, run.Lane);
+                run.Do("tilt -0.8", "wait 0.5");
+                Assert.Equal(-1, run.Lane);
+                Assert.Contains("hearts: 2", run.Screen);
+                run.Do("tilt 0", "tilt 0.5", "wait 0.5");
+                Assert.Equal(0, run.Lane);
+            }
+            using (var run = new Run())
+            {
+                run.Play(1);
+                run.Do("tilt -0.5", "wait 0.5");
+                Assert.Equal(0, run.Lane);
+            }
+        }
+
+        [Fact]
         public void AquaGearDivesWithTheMotorAndJetPackFliesWithABurst()
         {
             using (var run = new Run())

@@ -275,6 +275,8 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
     public float speed = 10.0f;
     private float _CurrentSpeed = 0f;
     public float changingSplineTime = 0.25f;
+    public float TiltThreshold = 0.3f; // sideways tilt, in g, past which Tilt mode changes lane
+    private bool isTilted = false;
 
     public float jumpTime = 0.4f;
     public float jumpAmplitude = 1.0f;
@@ -319,8 +321,22 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
         return ppp;
     } 
 
+    /// <summary>
+    /// In Tilt mode a sideways tilt past TiltThreshold changes one lane that way; the device must
+    /// come back under the threshold before the next tilt counts. Swipes steer in both modes.
+    /// </summary>
     private void Controls()
     {
+        if (UserData.deviceMode != EDeviceMode.EDM_ACC)
+            return;
+        float tilt = Input.acceleration.x;
+        if (Mathf.Abs(tilt) < TiltThreshold)
+            isTilted = false;
+        else if (!isTilted)
+        {
+            isTilted = true;
+            if (tilt < 0) GoLeft(); else GoRight();
+        }
     }
 
     public void Jump()

@@ -524,6 +524,9 @@ namespace UnityEngine
 
     public static class Input
     {
+        // The device's gravity in g, which the host sets: level, lying face up, unless it is tilted.
+        public static Vector3 acceleration = new Vector3(0, 0, -1);
+
         public static Touch[] touches { get { return (Touch[])Engine.Touches.Clone(); } }
         public static int touchCount { get { return Engine.Touches.Length; } }
         // A phone has no mouse: no button is ever down.
