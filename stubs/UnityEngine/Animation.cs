@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 
-    public struct Keyframe
+    internal struct Keyframe
     {
         public float time;
         public float value;
@@ -22,7 +22,7 @@ namespace UnityEngine
     {
         readonly Keyframe[] keys;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
+        AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
