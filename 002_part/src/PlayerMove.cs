@@ -1398,6 +1398,5 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
             character.transform.position = new Vector3(character.transform.position.x, -2,
                 character.transform.position.z);
         }
-
     }
 }
