@@ -7,9 +7,8 @@ public class MenuElement : MonoBehaviour
     public MenuElement previous { get; set; }
     public MenuShowHide menuShowHide { get; set; }
 
-    void Start()
+    void Awake()
     {
-        // Start resets the link, so a value set before Start runs is lost.
         previous = null;
         menuShowHide = gameObject.GetComponent<MenuShowHide>();
     }

@@ -32,7 +32,7 @@ public class MenuShowHide : MonoBehaviour
 		}
 	}
 	
-    void Start()
+    void Awake()
     {
         if (animationOwner == null && gameObject.animation != null)
             animationOwner = gameObject.animation;

@@ -33,6 +33,10 @@ public abstract class MenuSwipe : MonoBehaviour
 		Debug.Log("Unsub");
 		TalvemexInputManager.Swipe-=OnSwipe;
     }
+    void OnDestroy()
+    {
+        UnsubscribeSwipeEvent();
+    }
 	#region Virtual Functions
 	#endregion
 }

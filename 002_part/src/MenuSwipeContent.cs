@@ -94,7 +94,7 @@ public class MenuSwipeContent : Touchable
         lPos.z = Mathf.Lerp(SwipeTransform.localPosition.z,SwipeTransform.localPosition.z + deltaPosition.y,multiplier * Time.deltaTime);
         lPos.z = Mathf.Clamp(lPos.z, minOffset, maxOffset);
         SwipeTransform.localPosition = lPos;
-        float helper = lPos.z / (maxOffset-minOffset);
+        float helper = (lPos.z - minOffset) / (maxOffset-minOffset);
 		
 		
 		lPos = BarTransform.localPosition;

@@ -102,7 +102,7 @@ public class TalvemexInputManager : MonoBehaviour
             else if(touch.phase == TouchPhase.Ended)
             {
                 UpdateTouchEnd(touch.position);
-                UpdateSwipeEnd(touch.position);
+                if(touch.fingerId == 0) {UpdateSwipeEnd(touch.position);}
             }
         }
 	}
@@ -205,7 +205,7 @@ public class TalvemexInputManager : MonoBehaviour
 			GameObject tempObject = hits[i].transform.gameObject;
 			touchables[i] = (Touchable)tempObject.GetComponent(typeof(Touchable));
 		}
-		return touchables;
+		return System.Array.FindAll(touchables, t => t != null);
 	}
 	#endregion
 	#region Virtual Functions

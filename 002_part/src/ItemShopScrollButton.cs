@@ -98,9 +98,3 @@ public class ItemShopScrollButton : MenuButton
         }
     }
 }
-
-// Animations Data Storage object
-public class ScrollAnimTarget : MonoBehaviour
-{
-    public string currentAnimationName;
-}

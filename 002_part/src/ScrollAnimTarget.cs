@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Animations Data Storage object
+public class ScrollAnimTarget : MonoBehaviour
+{
+    public string currentAnimationName;
+}
