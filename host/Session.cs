@@ -299,7 +299,7 @@ public class Session
         if (marks.Count > 0)
             text.AppendLine("marks: " + string.Join(", ", marks));
         foreach (var m in Materials.Where(m => m && m.renderer.isVisible))
-            text.AppendLine(m.name + ": " + m.renderer.material.name);
+            text.AppendLine(m.name + ": " + m.renderer.sharedMaterial.name);
         foreach (var m in Meters.Where(m => m.Bar && m.Bar.renderer.isVisible))
             text.AppendLine(m.Bar.name + ": " + Math.Round(m.Fill() * 100) + "%");
         return text.ToString();

@@ -1,6 +1,7 @@
 // One test for each job of the levels, run from the host's commands, and the summary a run ends in.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -75,6 +76,9 @@ namespace Tests
                 Assert.DoesNotContain("Achievement Complete", run.Screen);
                 run.Do("wait 1", "swipe up", "wait 0.1");
                 Assert.Contains("Achievement Complete!!! / Jump 20 times in one round", run.Screen);
+                var text = ((System.Array)run.Call("UnityEngine.Object", "FindObjectsOfType", run.Type("Points"))).Cast<dynamic>()
+                    .First(points => points.pintsUp != null && ((string)points.pintsUp.Mesh.text).StartsWith("Achievement"));
+                Assert.InRange((float)text.pintsUp.Mesh.renderer.sharedMaterial.color.a, 0f, 0.2f);
             }
         }
 

@@ -153,6 +153,30 @@ namespace Tests
             Assert.True(bend.x > 0 && bend.z > 2 && bend.z < 4, bend.ToString());
         }
 
+        static int ends;
+
+        static void End()
+        {
+            ends++;
+        }
+
+        [Fact]
+        public void AClipsEndIsToldOnceThoughOtherClipsFollow()
+        {
+            using (var run = new Run())
+            {
+                run.Play(1);
+                dynamic clips = run.Instance("CharacterManager").Animations;
+                ends = 0;
+                var end = System.Delegate.CreateDelegate(run.Type("CharacterAnimations+OnAnimationEnd"), typeof(RuleTests).GetMethod("End", BindingFlags.Static | BindingFlags.NonPublic));
+                clips.Play(run.New("AnimationType", "Salto"), false, (dynamic)end, 0f);
+                run.Do("wait 2");
+                Assert.Equal(1, ends);
+                clips.Play(run.New("AnimationType", "Run"), false, null, 0f);
+                Assert.Equal(1, ends);
+            }
+        }
+
         [Fact]
         public void AVolumeTouchUnderEightPercentIsSilence()
         {

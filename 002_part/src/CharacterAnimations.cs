@@ -189,7 +189,9 @@ public class CharacterAnimations : MonoBehaviour
             // its end.
             if (AnimationCallback != null)
             {
-                AnimationCallback();
+                OnAnimationEnd ended = AnimationCallback;
+                AnimationCallback = null;
+                ended();
             }
 
             StopCoroutine("PlayDefaultAnimation");
@@ -231,7 +233,9 @@ public class CharacterAnimations : MonoBehaviour
         {
             if (AnimationCallback != null)
             {
-                AnimationCallback();
+                OnAnimationEnd ended = AnimationCallback;
+                AnimationCallback = null;
+                ended();
             }
 
             StopCoroutine("PlayDefaultAnimation");
@@ -375,7 +379,9 @@ public class CharacterAnimations : MonoBehaviour
 
         if (AnimationCallback != null)
         {
-            AnimationCallback();
+            OnAnimationEnd ended = AnimationCallback;
+            AnimationCallback = null;
+            ended();
         }
     }
 }

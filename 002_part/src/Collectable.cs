@@ -178,7 +178,7 @@ public class Collectable : MonoBehaviour
 	
 	public void SetToHud()
 	{
-		if(animation.isPlaying)
+		if(animation && animation.isPlaying)
 		{
 			animation.Stop();	
 		}

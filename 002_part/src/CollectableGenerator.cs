@@ -63,10 +63,10 @@ public class CollectableGenerator : MonoBehaviour
     private float GetRealItemDistance()
     {
         int numberOfItems = GetNumberOfObjects();
-        // Spreads the leftover length over the gaps. For example, (18.6 % 1) = 0.6, and 0.6 / 17 ≈
-        // 0.035, giving a spacing of about 1.035.
+        // Spreads the leftover length over the gaps. For example, (18.6 % 1) = 0.6, and 0.6 / 18 ≈
+        // 0.033, giving a spacing of about 1.033.
         float extraSpace = ((height - distanceBetween) % distanceBetween);
-        return distanceBetween + (extraSpace / (numberOfItems - 1));
+        return distanceBetween + (extraSpace / numberOfItems);
     }
 
 

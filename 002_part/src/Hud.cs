@@ -548,9 +548,8 @@ public class Hud : SingletonBehaviour<Hud> {
 		
 		RemoveHeartBar();
 		
-		// Fills hearts up to MaxLife. AddHeart caps at Life, so if Life is below MaxLife the
-		// destroyed extras keep the count low and this loop never ends.
-		while(CharacterManager.Instance.MaxLife > Hud.Instance.HeartsCollection.Count){
+		// Fills hearts up to Life, the cap AddHeart keeps to.
+		while(CharacterManager.Instance.Life > Hud.Instance.HeartsCollection.Count){
 			GameObject heartObject = Instantiate(SingletonBehaviour<WorldManager>.Instance.PowerUpManager.PrefabPowerUpLife) as GameObject;
 			AddHeart(heartObject.transform, true);
 		}

@@ -66,12 +66,12 @@ public class ImportSpline : MonoBehaviour {
 		// Update the points to match the position/scale/rotation of object
 		for (int i = 0; i < Poi.Length; i++)
 		{
-			// The point is rotated before it is scaled, and scaling uses local scale only, not any
+			// The point is scaled before it is rotated, and scaling uses local scale only, not any
 			// parent scale.
-			Poi[i] = transform.rotation * Poi[i];
 			Poi[i].x *= transform.localScale.x;
 			Poi[i].y *= transform.localScale.y;
 			Poi[i].z *= transform.localScale.z;
+			Poi[i] = transform.rotation * Poi[i];
 			Poi[i] += transform.position + posmod;
 			Poi[i].y += YAxisOffset;
 		}

@@ -150,13 +150,14 @@ public class Points : MonoBehaviour
                 // Scale grows from default to double, e.g. default 1 becomes 1.75 at ratio 0.75.
                 Mesh.transform.localScale = vDefaultFontSize + vDefaultFontSize*timeRatio;
 
-                // Alpha is set on a copy of the color and never written back to the material.
                 color.a = timeRatio*MaxAlphaValue;
+                Mesh.renderer.material.color = color;
 
                 return true;
             }
 
             color.a = MaxAlphaValue;
+            Mesh.renderer.material.color = color;
 
             return false;
 
@@ -257,6 +258,7 @@ public class Points : MonoBehaviour
                 // Ratio falls from 1 to 0, the reverse of the rise animation.
                 float timeRatio = TimeLeft/Duration;
                 color.a = timeRatio*MaxAlphaValue;
+                Mesh.renderer.material.color = color;
                 return true;
             }
 
@@ -371,9 +373,7 @@ public class Points : MonoBehaviour
         }
         if (Animation.Count > AnimationIndex)
         {
-            // Steps with the fixed timestep rather than the frame time, so durations count in
-            // fixed steps per rendered frame.
-            bool result = Animation[AnimationIndex].UpdateAnimation(Time.fixedDeltaTime);
+            bool result = Animation[AnimationIndex].UpdateAnimation(Time.deltaTime);
 
             if (result == false)
             {
@@ -491,6 +491,7 @@ public class Points : MonoBehaviour
 
                     Animation.Add(pintsUp);
                     Animation.Add(freeze);
+                    Animation.Add(toTarget);
                     Animation.Add(fadeOut);
                     break;
 

@@ -122,6 +122,7 @@ public class TouchManager
 					break;
 
 				case TouchPhase.Ended:
+				case TouchPhase.Canceled:
 					_beginTimer = 0;
 					ScreenPartTouched = ScreenPart.None;
 					SwipeDirection = SwipeDirection.None;

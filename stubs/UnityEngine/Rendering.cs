@@ -72,10 +72,21 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material material;
+        public Material sharedMaterial;
+        [NonSerialized] Material own;
         [NonSerialized] bool wasVisible;
 
-        public Material sharedMaterial { get { return material; } set { material = value; } }
+        // The first use makes this renderer's own copy of its material, as the engine does.
+        public Material material
+        {
+            get
+            {
+                if (sharedMaterial != null && sharedMaterial != own)
+                    sharedMaterial = own = new Material(sharedMaterial.name + " (Instance)") { color = sharedMaterial.color, renderQueue = sharedMaterial.renderQueue };
+                return sharedMaterial;
+            }
+            set { sharedMaterial = value; }
+        }
 
         // Text grows its box with its lines; a mesh gives its own box; anything else is a unit cube.
         public Bounds bounds
