@@ -34,7 +34,7 @@ public static class AchievementLibrary {
 		dict.Add(7, new Achievement(7, "Points Amatour", "Collect 10000 Points", 10000));
 		dict.Add(8, new Achievement(8, "Points Advance", "Collect 100000 Points", 100000));
 		dict.Add(9, new Achievement(9, "Points Proffesional", "Collect 500000 Points", 500000));
-		dict.Add(10, new Achievement(10, "Points Weteran", "Collect 1000000 Points", 10000000));
+		dict.Add(10, new Achievement(10, "Points Weteran", "Collect 1000000 Points", 1000000));
 
 		dict.Add(11, new Achievement(11, "Fireworks", "Collect 50 Powerups in one round", 50));
 		dict.Add(12, new Achievement(12, "Hot Air Balloon", "Collect 500 Powerups", 500, true));

@@ -204,7 +204,7 @@ public class FacebookMgr : MonoBehaviour {
         }        
         myList.Sort(delegate(StringPair x, StringPair y)
         {
-            return x.Value.CompareTo(y.Value);
+            return int.Parse(x.Value).CompareTo(int.Parse(y.Value));
         });
     }
     
@@ -233,7 +233,7 @@ public class FacebookMgr : MonoBehaviour {
                     Debug.Log("FB::Games::Score");
                     return false;
                 }
-                myGame.Add(((IDictionary)(game["user"]))["name"] as string, game["score"].ToString());
+                myGame[((IDictionary)(game["user"]))["name"] as string] = game["score"].ToString();
             }
         }
         return true;

@@ -37,7 +37,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 
 	public float StopComboTime = 5.0f;
 
-	private bool underwaterGame = true;
+	private bool underwaterGame = false;
 	private bool flawlessGame = true;
 
 	public AudioSource Effects;
@@ -421,7 +421,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 		if (ringtime > 0) {
 			callAchievement (48);
 		}
-		// Any gate destroyed while ringtime is still above zero counts as a quick follow-up.
+		// A gate destroyed within TimeBetweenRings of the last one counts as a quick follow-up.
 		ringtime = TimeBetweenRings;
 
 	}
@@ -677,5 +677,6 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 
 	// Update is called once per frame
 	void Update () {
+		ringtime -= Time.deltaTime;
 	}
 }
