@@ -113,9 +113,9 @@ public static class AchievementLibrary {
 	/// </summary>
 	public static void Load() {
 		//Load achievement progress
-		string Achievementsstring = PlayerPrefs.GetString("Achievements");
+		string achievementsString = PlayerPrefs.GetString("Achievements");
 
-		string[] arrayStrings = Achievementsstring.Split(';');
+		string[] arrayStrings = achievementsString.Split(';');
 
 		try
 		{
@@ -123,11 +123,11 @@ public static class AchievementLibrary {
 			for (int i = 0; i < arrayStrings.Length - 1; ++i)
 			{
 				string line = arrayStrings[i];
-				string[] positions = line.Split(':');
+				string[] parts = line.Split(':');
 
-				int id = Int32.Parse(positions[0]);
-				bool done = Boolean.Parse(positions[1]);
-				int value = Int32.Parse(positions[2]);
+				int id = Int32.Parse(parts[0]);
+				bool done = Boolean.Parse(parts[1]);
+				int value = Int32.Parse(parts[2]);
 
 				dict[id].Done = done;
 				dict[id].Value = value;

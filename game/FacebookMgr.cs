@@ -175,17 +175,17 @@ public class FacebookMgr : MonoBehaviour {
         var games = (IList) (dict["data"]);
             
         // Map of "Friend Name" - Score
-        Dictionary<string, string> myGame = new Dictionary<string, string>();
+        Dictionary<string, string> userScores = new Dictionary<string, string>();
         
         // One malformed entry drops the whole response, so listeners keep whatever leaderboard
         // they had before.
-        if (!onGetScores_UserScore(games, myGame)) {
+        if (!onGetScores_UserScore(games, userScores)) {
              return;
         }
         
         // sort from min to max
         List<StringPair> myList = new List<StringPair>();
-        onGetScore_SortScores(myGame, myList);
+        onGetScore_SortScores(userScores, myList);
         
         // invoke delegates
         if (Leaderboards != null) {
@@ -193,13 +193,13 @@ public class FacebookMgr : MonoBehaviour {
         }
     }
     
-    static void onGetScore_SortScores(Dictionary<string, string> myGame, List<StringPair> myList) {
+    static void onGetScore_SortScores(Dictionary<string, string> userScores, List<StringPair> myList) {
         // An empty map only records lastError. The empty list is still built, sorted and passed on
         // to listeners.
-        if (myGame.Count == 0) {
+        if (userScores.Count == 0) {
             lastError = "no data to sort";
         }
-        foreach (var pair in myGame) {
+        foreach (var pair in userScores) {
             myList.Add(new StringPair(pair.Key, pair.Value));
         }        
         myList.Sort(delegate(StringPair x, StringPair y)
@@ -208,7 +208,7 @@ public class FacebookMgr : MonoBehaviour {
         });
     }
     
-    static bool onGetScores_UserScore(IList games, Dictionary<string, string> myGame) {
+    static bool onGetScores_UserScore(IList games, Dictionary<string, string> userScores) {
         if (games == null) {
             lastError = "No FB Games";
             Debug.Log("FB::Games;;PPP");
@@ -233,7 +233,7 @@ public class FacebookMgr : MonoBehaviour {
                     Debug.Log("FB::Games::Score");
                     return false;
                 }
-                myGame[((IDictionary)(game["user"]))["name"] as string] = game["score"].ToString();
+                userScores[((IDictionary)(game["user"]))["name"] as string] = game["score"].ToString();
             }
         }
         return true;

@@ -164,7 +164,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 		CharacterManager.Instance.StopPlayerUp();
         // This holds whether the bonus level was active before the switch, and it drives the
         // immortal handling below.
-        bool _isImmortal = IsBonusLevel;
+        bool wasBonusLevel = IsBonusLevel;
         IsBonusLevel = bonusLevel;
         
         Camera.main.GetComponent<SmoothFollow>().enabled = true;
@@ -177,7 +177,7 @@ public class GameManager : SingletonBehaviour<GameManager>
         }
         else
         {
-            WorldManager.Instance.OnNormalLevel(_isImmortal);
+            WorldManager.Instance.OnNormalLevel(wasBonusLevel);
 			_playerMovment.Stop();
             CharacterManager.Instance.ShowTool();
         }
@@ -207,7 +207,7 @@ public class GameManager : SingletonBehaviour<GameManager>
             _playerMovment.StartFly();
         }
 
-        if (!_isImmortal)
+        if (!wasBonusLevel)
         {
             PlayerMove.Instance.ImmportalParticles.Stop();
             PlayerMove.Instance.ImmportalParticles.gameObject.SetActiveRecursively(false);

@@ -64,7 +64,7 @@ public class Hud : SingletonBehaviour<Hud> {
 	public GUIText[] PointsStyledTexts;
 	public GUIText[] CountDownStyledTexts;
 	
-	private CharacterController _playerCobntroler;
+	private CharacterController _playerController;
 	
 	private bool PlayerDead;
 	
@@ -144,8 +144,8 @@ public class Hud : SingletonBehaviour<Hud> {
 	{
 		// This throws before the null check if no object is named "Player"; the check only catches
 		// a Player with no CharacterController.
-		_playerCobntroler=GameObject.Find("Player").GetComponent<CharacterController>();
-		if( _playerCobntroler==null ) {
+		_playerController=GameObject.Find("Player").GetComponent<CharacterController>();
+		if( _playerController==null ) {
 			Debug.LogError ("Player Prefab not set in InputManager");
 		}
 		
@@ -313,12 +313,12 @@ public class Hud : SingletonBehaviour<Hud> {
 	/// means no width was measured, so the current vertex spacing is scaled instead. Vertex indices
 	/// 0 to 3 assume a four-vertex quad.
 	/// </summary>
-	public static void SetToRatio(Transform bar, float ratio, Vector2 oginalWidth, float UvOrginalWidth)
+	public static void SetToRatio(Transform bar, float ratio, Vector2 originalWidth, float uvOriginalWidth)
 	{
 		MeshFilter mf = (MeshFilter)bar.GetComponent(typeof(MeshFilter));
 		var vertex = mf.mesh.vertices;
 		
-		if(oginalWidth == Vector2.zero){
+		if(originalWidth == Vector2.zero){
 			vertex[1].x = vertex[0].x - (ratio * (vertex[0].x - vertex[1].x));
 			vertex[3].x = vertex[0].x - (ratio * (vertex[0].x - vertex[3].x));
 			mf.mesh.vertices = vertex;
@@ -333,8 +333,8 @@ public class Hud : SingletonBehaviour<Hud> {
 			{
 				// Vertices 1 and 3 stay anchored. For example, a ratio of 0.5 with width (2,2)
 				// puts vertices 0 and 2 one unit from them.
-				vertex[0].x = vertex[1].x + (ratio * oginalWidth.x);
-				vertex[2].x = vertex[3].x + (ratio * oginalWidth.y);
+				vertex[0].x = vertex[1].x + (ratio * originalWidth.x);
+				vertex[2].x = vertex[3].x + (ratio * originalWidth.y);
 			}
 			
 			mf.mesh.vertices = vertex;
@@ -347,14 +347,14 @@ public class Hud : SingletonBehaviour<Hud> {
 		
 		// Cropping the UVs by the same ratio keeps the texture from stretching over the shortened
 		// bar.
-		UV[1].x = UV[0].x - UvOrginalWidth * ratio;
-		UV[3].x = UV[0].x - UvOrginalWidth * ratio;
+		UV[1].x = UV[0].x - uvOriginalWidth * ratio;
+		UV[3].x = UV[0].x - uvOriginalWidth * ratio;
 		
 		mf.mesh.uv = UV;
 		
 		Debug.Log(bar.gameObject.name+"AFTER: v0:"+vertex[0].x +": v1:"+vertex[1].x+": v2:"+vertex[2].x+": v3:"+vertex[3].x);
 		Debug.Log(bar.gameObject.name+"UVS AFTER: v0:"+UV[0].x +": v1:"+UV[1].x+": v2:"+UV[2].x+": v3:"+UV[3].x);
-		Debug.Log("UVMESHWIDTH:"+UvOrginalWidth);
+		Debug.Log("UVMESHWIDTH:"+uvOriginalWidth);
 	}
 	
 	public static Vector2 GetMeshWidth(Transform bar){

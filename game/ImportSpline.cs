@@ -31,13 +31,13 @@ public class ImportSpline : MonoBehaviour {
 		// The number of vertices must divide exactly into num splines of equal length.
 		if (points.Length % num != 0)
 			throw new System.Exception("Waypoints do not divide by num param");
-		int numpointspersecond = points.Length / num;
-		waypoints = new Vector3[num, numpointspersecond];
+		int pointsPerSpline = points.Length / num;
+		waypoints = new Vector3[num, pointsPerSpline];
 		for (int i = 0; i < points.Length; i++)
 		{
-			// Points are split in order, so spline k gets the k-th block of numpointspersecond
+			// Points are split in order, so spline k gets the k-th block of pointsPerSpline
 			// points.
-			waypoints[i / numpointspersecond, i % numpointspersecond] = points[i];
+			waypoints[i / pointsPerSpline, i % pointsPerSpline] = points[i];
 		}
 		return (Vector3[,])waypoints.Clone();
 
@@ -62,20 +62,20 @@ public class ImportSpline : MonoBehaviour {
 		// never used here.
 		float YAxisOffset = 0.0f;
 		int StartPoint = 0;
-		Vector3[] Poi = (Vector3[])mMesh.vertices.Clone(); //Original stored waypoints
+		Vector3[] points = (Vector3[])mMesh.vertices.Clone(); //Original stored waypoints
 		// Update the points to match the position/scale/rotation of object
-		for (int i = 0; i < Poi.Length; i++)
+		for (int i = 0; i < points.Length; i++)
 		{
 			// The point is scaled before it is rotated, and scaling uses local scale only, not any
 			// parent scale.
-			Poi[i].x *= transform.localScale.x;
-			Poi[i].y *= transform.localScale.y;
-			Poi[i].z *= transform.localScale.z;
-			Poi[i] = transform.rotation * Poi[i];
-			Poi[i] += transform.position + posmod;
-			Poi[i].y += YAxisOffset;
+			points[i].x *= transform.localScale.x;
+			points[i].y *= transform.localScale.y;
+			points[i].z *= transform.localScale.z;
+			points[i] = transform.rotation * points[i];
+			points[i] += transform.position + posmod;
+			points[i].y += YAxisOffset;
 		}
-		if (StartPoint < 0 || StartPoint >= Poi.Length)
+		if (StartPoint < 0 || StartPoint >= points.Length)
 		{
 			int old = StartPoint;
 			StartPoint = 0;
@@ -85,16 +85,16 @@ public class ImportSpline : MonoBehaviour {
 		// the order becomes 2,3,4,0,1.
 		if (StartPoint != 0)
 		{
-			Vector3[] tmp = (Vector3[])Poi.Clone();
-			int len = Poi.Length;
+			Vector3[] tmp = (Vector3[])points.Clone();
+			int len = points.Length;
 
 			for (int i = StartPoint; i < len; i++)
-				Poi[i - StartPoint] = tmp[i];
+				points[i - StartPoint] = tmp[i];
 			for (int i = 0; i < StartPoint; i++)
-				Poi[len - StartPoint + i] = tmp[i];
+				points[len - StartPoint + i] = tmp[i];
 		}
 
-		return Poi; //Relative positions of points on arcs
+		return points; //Relative positions of points on arcs
 	} 
 
 }

@@ -200,7 +200,7 @@ public class ItemController : MenuButton
         if (itemType == EItemType.EIT_COINPACK_1 || itemType == EItemType.EIT_COINPACK_2 || itemType == EItemType.EIT_COINPACK_3 || itemType == EItemType.EIT_COINPACK_4)
         {
             Debug.Log("Buying2: " + ((int)itemType - 2000));
-            PurchasesManager.I.Buy1(itemType);
+            PurchasesManager.I.Buy(itemType);
         }
         else
         {

@@ -47,14 +47,14 @@ public class MenuManager : SingletonBehaviour<MenuManager>
 	public static GameObject GetPointsObject(Vector3 position)
 	{
 		GameObject pointsPrefab = Instance.DynamiTexts;
-		GameObject buffPoints = (GameObject)Instantiate(pointsPrefab, position, pointsPrefab.transform.rotation);
-		buffPoints.transform.parent = pointsPrefab.transform.parent;
+		GameObject text = (GameObject)Instantiate(pointsPrefab, position, pointsPrefab.transform.rotation);
+		text.transform.parent = pointsPrefab.transform.parent;
 		
-		Vector3 localPosition = buffPoints.transform.localPosition;
+		Vector3 localPosition = text.transform.localPosition;
 		localPosition.z = pointsPrefab.transform.localPosition.z;
-		buffPoints.transform.localPosition = localPosition;
+		text.transform.localPosition = localPosition;
 		
-		return buffPoints;
+		return text;
 	}
 
     void Awake()
@@ -171,7 +171,7 @@ public class MenuManager : SingletonBehaviour<MenuManager>
 		Block.volume = volume;
 	}
 	
-	public static void setGBSVolume(float volume){
+	public static void setBGSVolume(float volume){
 		BackGround.volume = volume;
 	}
 }

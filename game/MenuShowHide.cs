@@ -60,9 +60,9 @@ public class MenuShowHide : MonoBehaviour
 			// A panel that is not the main one locks the info board buttons while it is shown;
 			// hiding it unlocks them again.
 			MenuButton[] buttons = SingletonBehaviour<InfoBoard>.Instance.transform.FindChild("Buttons").GetComponentsInChildren<MenuButton>();
-			foreach(MenuButton butto in buttons)
+			foreach(MenuButton button in buttons)
 			{
-				butto.Locked = true;
+				button.Locked = true;
 			}
 		}
 		
@@ -83,9 +83,9 @@ public class MenuShowHide : MonoBehaviour
 		
 		if(!mainPanel){
 			MenuButton[] buttons = SingletonBehaviour<InfoBoard>.Instance.transform.FindChild("Buttons").GetComponentsInChildren<MenuButton>();
-			foreach(MenuButton butto in buttons)
+			foreach(MenuButton button in buttons)
 			{
-				butto.Locked = false;
+				button.Locked = false;
 			}
 		}
 

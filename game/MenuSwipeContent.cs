@@ -94,12 +94,12 @@ public class MenuSwipeContent : Touchable
         lPos.z = Mathf.Lerp(SwipeTransform.localPosition.z,SwipeTransform.localPosition.z + deltaPosition.y,multiplier * Time.deltaTime);
         lPos.z = Mathf.Clamp(lPos.z, minOffset, maxOffset);
         SwipeTransform.localPosition = lPos;
-        float helper = (lPos.z - minOffset) / (maxOffset-minOffset);
+        float scrollRatio = (lPos.z - minOffset) / (maxOffset-minOffset);
 		
 		
 		lPos = BarTransform.localPosition;
 		
-		lPos.z = barMinOffset + (barMaxOffset-barMinOffset) * (1-helper);
+		lPos.z = barMinOffset + (barMaxOffset-barMinOffset) * (1-scrollRatio);
 		
 		BarTransform.localPosition = lPos;
 	}

@@ -53,8 +53,8 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
     /// </summary>
     public float getup(int p)
     {
-        var a = up.Length/2;
-        return up[a + p];
+        var middle = up.Length/2;
+        return up[middle + p];
     }
 
     public float DeadthCameraShakeDistance = 0.6f;
@@ -118,8 +118,8 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
     }
 
     public bool isHit;
-    private bool isHit2;
-    private bool isHit3;
+    private bool isFrontHit;
+    private bool isBackHit;
 
     public bool IsUfoPlaying;
 
@@ -134,27 +134,27 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
         // above the marker still counts as a hit.
         isHit = Physics.Raycast( RayPosition.position + Vector3.up * 1.2f, -Vector3.up, out hit, 10 );
 
-        RaycastHit hit2;
-        isHit2 = Physics.Raycast( FrontRayPosition.position + Vector3.up * 1.2f, -Vector3.up, out hit2, 10 );
+        RaycastHit frontHit;
+        isFrontHit = Physics.Raycast( FrontRayPosition.position + Vector3.up * 1.2f, -Vector3.up, out frontHit, 10 );
 
-        RaycastHit hit3;
-        isHit3 = Physics.Raycast( BackRayPosition.position + Vector3.up * 1.2f, -Vector3.up, out hit3, 10 );
+        RaycastHit backHit;
+        isBackHit = Physics.Raycast( BackRayPosition.position + Vector3.up * 1.2f, -Vector3.up, out backHit, 10 );
 
         Vector3 hitpoint = Vector3.zero;
-        if ( isHit && isHit2 )
+        if ( isHit && isFrontHit )
         {
             // While alive, the higher of the centre and front hits is used, so the runner climbs
             // onto a step as soon as the front ray finds it. After death only the centre ray
             // counts.
             if ( !IsDead )
-                hitpoint = hit.point.y > hit2.point.y ? hit.point : hit2.point;
+                hitpoint = hit.point.y > frontHit.point.y ? hit.point : frontHit.point;
             else
                 hitpoint = hit.point;
         }
         else if ( isHit )
             hitpoint = hit.point;
-        else if ( isHit2 )
-            hitpoint = hit2.point;
+        else if ( isFrontHit )
+            hitpoint = frontHit.point;
 
         // A zero vector means no ray hit, so HitPoint keeps its last value. Heights below 0 are
         // clamped to 0, which makes 0 the lowest ground level.
@@ -165,16 +165,16 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
                 HitPoint.y = 0;
         }
 
-        if ( IsDead && isHit3 )
+        if ( IsDead && isBackHit )
         {
-            HitPointDeath = hit3.point;
+            HitPointDeath = backHit.point;
             if ( HitPointDeath.y < 0 )
                 HitPointDeath.y = 0;
         }
 
         if ( IsDead )
         {
-            if ( isHit3 )
+            if ( isBackHit )
             {
                 // While dead, grounding follows the back ray alone. Without a back hit the body
                 // keeps falling.
@@ -195,7 +195,7 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
         }
         else if ( transform.position.y <= HitPoint.y )
         {
-            if ( isHit || isHit2 )
+            if ( isHit || isFrontHit )
             {
                 isGrounded = true;
                 transform.position = new Vector3( transform.position.x, HitPoint.y, transform.position.z );
@@ -271,7 +271,7 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
 
     private splineChangeDirection changing;
     private float changingSplineTimeLeft = 0.0f;
-    private float changingVerticalSplpineTimeLeft = 0.0f;
+    private float changingVerticalSplineTimeLeft = 0.0f;
     public float speed = 10.0f;
     private float _CurrentSpeed = 0f;
     public float changingSplineTime = 0.25f;
@@ -304,11 +304,11 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
     {
 
         bool change = true;
-        Vector3 ppp;
+        Vector3 point;
         do
         {
             data = SplineManager.I[mn];
-            ppp = data.getPos(selectedGeometry, currentSpline, pos, out change);
+            point = data.getPos(selectedGeometry, currentSpline, pos, out change);
             if (!change)
             {
                 manager.moveToNextNode(0);
@@ -318,7 +318,7 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
                 pos -= data.lengths[selectedGeometry][currentSpline];
             }
         } while (!change);
-        return ppp;
+        return point;
     } 
 
     /// <summary>
@@ -355,7 +355,7 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
             else
             {
 
-                changingVerticalSplpineTimeLeft = changingSplineTime;
+                changingVerticalSplineTimeLeft = changingSplineTime;
                 NextAction = Action.None;
                 verticalForce = jumpForce;
                 // Gravity is chosen so that the upward force reaches 0 after jumpTime. For
@@ -418,7 +418,7 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
             else
             {
 
-                changingVerticalSplpineTimeLeft = changingSplineTime;
+                changingVerticalSplineTimeLeft = changingSplineTime;
                 NextAction = Action.None;
                 if (!GameManager.IsBonusLevel)
                 {
@@ -941,8 +941,8 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
     {
         if (isJumping)
         {
-            changingVerticalSplpineTimeLeft -= dt;
-            float t = 1 - changingVerticalSplpineTimeLeft/changingSplineTime;
+            changingVerticalSplineTimeLeft -= dt;
+            float t = 1 - changingVerticalSplineTimeLeft/changingSplineTime;
             // Climbing stops at 2.6. Each step snaps to exactly one level up once it gets within
             // 0.01.
             if (position < 2.6f)
@@ -958,8 +958,8 @@ public class PlayerMove : SingletonBehaviour<PlayerMove>
         }
         else if (isRolling)
         {
-            changingVerticalSplpineTimeLeft -= dt;
-            float t = 1 - changingVerticalSplpineTimeLeft/changingSplineTime;
+            changingVerticalSplineTimeLeft -= dt;
+            float t = 1 - changingVerticalSplineTimeLeft/changingSplineTime;
             // Descending stops at 0.6, the lowest flight level.
             if (position > 0.6f)
                 position = Mathf.Lerp(_height, _height - 1f, t);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class PurchasesManager : MonoBehaviour {
 	public string[] products;
-	private static PurchasesManager _instace = null;
+	private static PurchasesManager _instance = null;
 
 	// Use this for initialization
 	void Start() {
@@ -21,7 +21,7 @@ public class PurchasesManager : MonoBehaviour {
 
 		GoogleIAB.queryInventory(products);
 
-		_instace = this;
+		_instance = this;
 	}
 
 	void PurchaseListRecieved(List<GooglePurchase> Purchases, List<GoogleSkuInfo> Details) {
@@ -43,24 +43,24 @@ public class PurchasesManager : MonoBehaviour {
 
 	public static PurchasesManager I {
 		get {
-			if(_instace == null) {
+			if(_instance == null) {
 				throw new System.NullReferenceException("No purchases manager");
 			}
-			return _instace;
+			return _instance;
 		}
 	}
 
-	public void Buy1(string str) {
+	public void Buy(string str) {
 		GoogleIAB.purchaseProduct(str);
 	}
-	public void Buy1(int i) {
+	public void Buy(int i) {
 		GoogleIAB.purchaseProduct(products[i]);
 	}
 	/// <summary>
 	/// Coin packs map to products by fixed index, so products needs at least four entries in this
 	/// order; other item types buy nothing.
 	/// </summary>
-	public void Buy1(EItemType i) {
+	public void Buy(EItemType i) {
 		Debug.Log("Buying3");
 		switch (i){
 		case EItemType.EIT_COINPACK_1: GoogleIAB.purchaseProduct(products[0]);break;

@@ -642,11 +642,11 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	/// </summary>
 	public bool callAchievement(int i) {
 		var res = false;
-		var a = AchievementLibrary.get (i);
-		if (!a.Done && !doneAchievements[i]) {
+		var achievement = AchievementLibrary.get (i);
+		if (!achievement.Done && !doneAchievements[i]) {
 			UnityEngine.Debug.Log("Done " + i);
 			doneAchievements [i] = true;
-			a.Done = true;
+			achievement.Done = true;
 			res = true;
 
 			// Id 25 grants 5000 coins, and only once, since it sits inside the first-completion
@@ -669,7 +669,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 
 
 		// Syncs the session flag for achievements already Done from saved progress.
-		if (a.Done && !doneAchievements[i]) {
+		if (achievement.Done && !doneAchievements[i]) {
 			doneAchievements [i] = true;
 		}
 		return res;

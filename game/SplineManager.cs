@@ -18,7 +18,7 @@ public class SplineManager {
 	private SplineManager() {
 
 	}
-	static int num = 2;
+	static int splinesPerMesh = 2;
 
 	public static SplineManager I {
 		get {
@@ -48,7 +48,7 @@ public class SplineManager {
 						// Waypoints are taken relative to the node's root position so the cached
 						// paths stay in node-local space.
 						Vector3 offset = -m.RelatedNode.transform.position;
-						meshes.Add(ImportSpline.GetWaypoints (t.gameObject.GetComponent<MeshFilter> ().mesh, num, t, offset));
+						meshes.Add(ImportSpline.GetWaypoints (t.gameObject.GetComponent<MeshFilter> ().mesh, splinesPerMesh, t, offset));
 					}
 				}
 

@@ -21,7 +21,7 @@ public class TalvemexInputManager : MonoBehaviour
 	private static bool itemsLocked = false;
 	private Vector3 begSwipePosition;
 	private static float itemLockTime = 0;
-	private static bool imteLockTimeEnabled = false;
+	private static bool itemLockTimeEnabled = false;
 	public static OnSwipe Swipe;
 	#endregion
 	#region Public Functions
@@ -44,19 +44,19 @@ public class TalvemexInputManager : MonoBehaviour
 	public static void LockAllItemForTime(float sec=0.75f)
 	{
 		LockAllItems();
-		imteLockTimeEnabled = true;
+		itemLockTimeEnabled = true;
 		itemLockTime = sec;
 	}
-    private static void UpdataTimeLock()
+    private static void UpdateTimeLock()
     {
-        if (!imteLockTimeEnabled)
+        if (!itemLockTimeEnabled)
             return;
         itemLockTime -= Time.deltaTime;
 
         if (itemLockTime > 0) return;
 
         itemLockTime = 0;
-        imteLockTimeEnabled = false;
+        itemLockTimeEnabled = false;
         UnlockAllItems();
     }
 	#endregion
@@ -69,7 +69,7 @@ public class TalvemexInputManager : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-        UpdataTimeLock();
+        UpdateTimeLock();
 		if (ItemsLocked) 
 		{
             Debug.Log("LOCKED");

@@ -366,7 +366,7 @@ public class TouchManager
 		public static int SwipeUp;
 		public static int SwipeDown;
 		public static int SwipeLeft;
-		public static int SwipeRIght;
+		public static int SwipeRight;
 		public static ScreenPart LastFingerTouched;
 		public static SwipeDirection LastFingerSwipe;
 		public static ScreenPart FirstFingerTouched;
@@ -381,7 +381,7 @@ public class TouchManager
 			SwipeUp = 0;
 			SwipeDown = 0;
 			SwipeLeft = 0;
-			SwipeRIght = 0;
+			SwipeRight = 0;
 			LastFingerTouched = ScreenPart.None;
 			LastFingerSwipe = SwipeDirection.None;
 			FirstFingerTouched = ScreenPart.None;
@@ -432,7 +432,7 @@ public class TouchManager
 					SwipeLeft++;
 					break;
 				case SwipeDirection.Right:
-					SwipeRIght++;
+					SwipeRight++;
 					break;
 				case SwipeDirection.Up:
 					SwipeUp++;

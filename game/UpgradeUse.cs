@@ -58,8 +58,8 @@ public class UpgradeUse : MenuButton {
 				
 				// Only the materials of the other tiers change here; their used state is already
 				// replaced by the single UseItem call above.
-				foreach(UpgradeUse ot in otherTierButton){
-					ot.gameObject.renderer.material = ot.UnactiveMaterial;
+				foreach(UpgradeUse other in otherTierButton){
+					other.gameObject.renderer.material = other.UnactiveMaterial;
 				}
 			}
 

@@ -153,18 +153,18 @@ public class WorldManager : SingletonBehaviour<WorldManager>
 
         // navMeshNum indexes NodeExits, so it must be below the number of exits the current piece
         // created.
-        var nnode = currentNode.NodeExits[navMeshNum];
+        var nextNode = currentNode.NodeExits[navMeshNum];
         foreach (var en in currentNode.NodeExits)
         {
             // Every branch not taken is dropped with all its descendants, leaving only the chosen
             // path's subtree.
-            if (nnode != en)
+            if (nextNode != en)
                 DestroyRecursivly(en);
         }
         // The piece being left is queued, not destroyed at once, so it remains until the next
         // move.
         ToDelete.Add(currentNode.RelatedNode);
-        currentNode = nnode;
+        currentNode = nextNode;
 
         OnNodeChange(currentNode);
     }

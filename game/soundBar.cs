@@ -27,7 +27,7 @@ public class soundBar : MenuButton {
 		colliderMesh = GetComponent<BoxCollider>();
 		
 		if(type == ESoundBarType.EST_BGS){
-			MenuManager.setGBSVolume(UserData.BGSVolume);
+			MenuManager.setBGSVolume(UserData.BGSVolume);
 			Hud.SetToRatio(metter.transform, UserData.BGSVolume, size, UVWidth);
 		}
 		else{
@@ -45,7 +45,7 @@ public class soundBar : MenuButton {
     }
 	public override void OnTouch()
 	{
-		bool tups = false;
+		bool isTouched = false;
 		Vector3 touchPosition = Vector3.zero;
 		
 		if(Input.touches.Length > 0)
@@ -54,12 +54,12 @@ public class soundBar : MenuButton {
 			if(touch.phase != TouchPhase.Ended)
 			{
 				touchPosition = touch.position;
-				tups = true;
+				isTouched = true;
 			}
 		}
 		
 		RaycastHit hit;
-		if(tups && colliderMesh.Raycast(Camera.main.ScreenPointToRay(touchPosition), out hit, Mathf.Infinity))
+		if(isTouched && colliderMesh.Raycast(Camera.main.ScreenPointToRay(touchPosition), out hit, Mathf.Infinity))
 		{
 		    float rightPart = colliderMesh.bounds.max.x;
 			// Maps the hit from the collider's left edge to 0 and its right edge to 1; for example
@@ -75,7 +75,7 @@ public class soundBar : MenuButton {
 			
 			if(type == ESoundBarType.EST_BGS){
 				UserData.BGSVolume = percent;
-				MenuManager.setGBSVolume(percent);
+				MenuManager.setBGSVolume(percent);
 			}
 			else{
 				UserData.SFXVolume = percent;
