@@ -59,9 +59,6 @@ public class CharacterAnimations : MonoBehaviour
     public void Init()
     {
         Animations = SingletonBehaviour<CharacterManager>.Instance.chosenCharacter.GetComponent<Animation>();
-        foreach (AnimationState _anim in Animations)
-        {
-        }
 
         if (SingletonBehaviour<WorldManager>.Instance.DisableAnimations)
         {

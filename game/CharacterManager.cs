@@ -218,7 +218,7 @@ public class CharacterManager : SingletonBehaviour<CharacterManager>
         }
 
         // The return value is true while the player still has at least one life.
-        bool noLifeLeft = Life == 0 ? true: false;
+        bool noLifeLeft = Life == 0;
         Hud.UpdatePlayerStats(noLifeLeft, Life, MaxLife);
         return !noLifeLeft;
     }

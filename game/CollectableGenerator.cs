@@ -77,10 +77,7 @@ public class CollectableGenerator : MonoBehaviour
 
         float realItemDistance = GetRealItemDistance();
         int numberOfItems = GetNumberOfObjects();
-        float lineDistance = distanceBetweenLines;
 
-        float xDirection = 1.0f;
-        float xStep = (lineDistance / 2);
         GameObject newObject;
 
 

@@ -40,11 +40,10 @@ public class CollectableGroup : MonoBehaviour {
 	}
 
   public void Show() {
-    float offset = 0f;
     // Needs at least one child: an empty group throws here. The stagger step is 10% of the first
     // item's idle clip, e.g. 2 s gives 0.2 s.
     AnimationState state = collectable[0].idleAnimation;
-    offset = state.length * 0.1f;
+    float offset = state.length * 0.1f;
 
     float startIndex = 0f;
     foreach (Collectable d in collectable) {
@@ -61,8 +60,7 @@ public class CollectableGroup : MonoBehaviour {
 
   public void Show(CollectableManager.PowerUpType powerUp) {
     // Counts down once per item, so only the item at this random index gets the power-up.
-    int luckyItemIndex = -1;
-    luckyItemIndex = WorldManager.Random.Next(0, collectable.Length);
+    int luckyItemIndex = WorldManager.Random.Next(0, collectable.Length);
 
     foreach (Collectable d in collectable) {
       if (luckyItemIndex == 0) {

@@ -249,7 +249,7 @@ public class Hud : SingletonBehaviour<Hud> {
 	{
 		// If maxLife is 0, this float division gives NaN or infinity rather than throwing. For
 		// example, life 3 of 4 gives 0.75.
-		float ratio = (float)life/(float)maxLife;
+		float ratio = (float)life/maxLife;
 		
 		Hud.SetToRatio(Hud.Instance.LifeBar.transform, ratio, Hud.Instance.LifeBarWidth,Hud.Instance.LifeBarUVWidth);
 		
@@ -415,7 +415,7 @@ public class Hud : SingletonBehaviour<Hud> {
 	public static void AddCoin()
 	{
 		Coins++;
-		Hud.Instance.CoinsMesh.text = (Coins.ToString());
+		Hud.Instance.CoinsMesh.text = Coins.ToString();
 	}
 	
 	public static void AddPoints()
@@ -468,7 +468,7 @@ public class Hud : SingletonBehaviour<Hud> {
 		// single large add cannot exceed it.
 		Score = Mathf.Min(Score, 9999999);
 		
-		Hud.Instance.ScoreMesh.GetComponent<TextMesh> ().text = (Score.ToString());
+		Hud.Instance.ScoreMesh.GetComponent<TextMesh> ().text = Score.ToString();
 	}
 	
 	//Race Functions
@@ -528,10 +528,8 @@ public class Hud : SingletonBehaviour<Hud> {
 			
 			Debug.Log("HEART REMOVED:" + CharacterManager.Instance.Life);
 			
-			GameObject heart = null;
-			
 			// Removes from the end so lastHeartPosition steps back to the freed slot.
-			heart = Hud.Instance.HeartsCollection[Hud.Instance.HeartsCollection.Count-1].gameObject;
+			GameObject heart = Hud.Instance.HeartsCollection[Hud.Instance.HeartsCollection.Count-1].gameObject;
 			Hud.Instance.HeartsCollection.RemoveAt(Hud.Instance.HeartsCollection.Count-1);
 			
 			Hud.Instance.lastHeartPosition -=  Vector3.right * Hud.Instance.heartsOffset;

@@ -39,7 +39,7 @@ public class ImportSpline : MonoBehaviour {
 			// points.
 			waypoints[i / pointsPerSpline, i % pointsPerSpline] = points[i];
 		}
-		return (Vector3[,])waypoints.Clone();
+		return waypoints;
 
 	}
 

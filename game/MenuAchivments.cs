@@ -34,8 +34,8 @@ public class MenuAchivments : SingletonBehaviour<MenuAchivments>
                 }
                 if (CountInfo != null)
                 {
-                    Debug.Log("Achiv: " + achiv.Value + " " + achiv.MaxValue + " "+(int)((float)achiv.Value / (float)achiv.MaxValue * 100));
-                    CountInfo.text = (Mathf.Clamp((int)((float)achiv.Value / (float)achiv.MaxValue * 100), 0, 100)) + "%";
+                    Debug.Log("Achiv: " + achiv.Value + " " + achiv.MaxValue + " "+(int)((float)achiv.Value / achiv.MaxValue * 100));
+                    CountInfo.text = (Mathf.Clamp((int)((float)achiv.Value / achiv.MaxValue * 100), 0, 100)) + "%";
                     Debug.Log(CountInfo.text);
                     CountInfo = null;
                 }

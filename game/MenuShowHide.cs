@@ -43,7 +43,7 @@ public class MenuShowHide : MonoBehaviour
         {
             return;
         }
-        animationTime = (animationState).length;
+        animationTime = animationState.length;
     }
 
     public void Show()

@@ -8,7 +8,7 @@ public class MuteSound : MenuButton {
 
 	void Start () {
 		// Any sound volume other than exactly 1 starts in the muted state.
-		Mute (UserData.SFXVolume == 1.0f ? false : true);
+		Mute (UserData.SFXVolume != 1.0f);
 	}
 	
 	void Update () {

@@ -525,7 +525,6 @@ public class Points : MonoBehaviour
                 }
         }
 
-        AnimationIndex = Animation.Count;
         // The index is reset to zero so the sequence starts from its first animation.
         AnimationIndex = 0;
         IsStarted = true;

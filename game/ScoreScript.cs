@@ -102,8 +102,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	void AchivmentOnJump(System.Guid sequence, float value) {
 		callAchievement (43);
 
-		var a = "Jump";
-		AddScore (a);
+		AddScore ("Jump");
 
 		jumpCount++;
 	}
@@ -139,8 +138,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	}
 
 	public void AchivmentOnCoin() {
-		var a = "Coins";
-		AddScore (a);
+		AddScore ("Coins");
 
 		// All five coin achievements advance together. The switch reads entry 1 as the shared
 		// running total, and its thresholds match those entries' MaxValue.
@@ -320,8 +318,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	}
 
 	public void AchivmentOnUpgrade() {
-		var a = "Upgrade";
-		AddScore (a);
+		AddScore ("Upgrade");
 
 		AchievementLibrary.dict [28].Value++;
 			if (AchievementLibrary.dict [28].Value == 5) {
@@ -330,8 +327,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	}
 
 	public void AchivmentOnFullUpgrade() {
-		var a = "FullUpgrade";
-		AddScore (a);
+		AddScore ("FullUpgrade");
 
 		AchievementLibrary.dict [29].Value++;
 			if (AchievementLibrary.dict [29].Value == 1) {
@@ -358,22 +354,19 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	}
 
 	private void pls_FrontRewind(System.Guid sequence, float value) {
-		var a = "Front Rewind";
-		AddScore (a);
+		AddScore ("Front Rewind");
 
 		jumpCount++;
 	}
 
 	private void pls_BackRewind(System.Guid sequence, float value) {
-		var a = "Back Rewind";
-		AddScore (a);
+		AddScore ("Back Rewind");
 
 		jumpCount++;
 	}
 
 	private void pls_Reverse(System.Guid sequence, float value) {
-		var a = "Reverse";
-		AddScore (a);
+		AddScore ("Reverse");
 
 		jumpCount++;
 	}
@@ -381,8 +374,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	private void pls_Tailslide(System.Guid sequence, float value) {
 		callAchievement (14);
 
-		var a = "Tailsurf";
-		AddScore (a);
+		AddScore ("Tailsurf");
 
 		jumpCount++;
 	}
@@ -397,16 +389,14 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 		callAchievement (3);
 
 		jumpCount++;
-		var a = "Barell Roll";
-		AddScore (a);
+		AddScore ("Barell Roll");
 	}
 
 	void wrl_GateDestroyed(bool air) {
 		Effects.clip = Sound_BonusRing;
 		Effects.Play ();
 
-		var a = "Boost";
-		AddScore (a);
+		AddScore ("Boost");
 
 		ringCnt++;
 		if (air) {
@@ -431,8 +421,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 		// allTime 10.
 		if (left / allTime > RollerTimePercentage / 100 || right / allTime > RollerTimePercentage / 100) {
 			callAchievement (16);
-			var a = "Fly Roll";
-			AddScore (a);
+			AddScore ("Fly Roll");
 		}
 	}
 
@@ -443,41 +432,34 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 			callAchievement(12);
 		}
 		else if (objectname == "Moon") {
-			var a = "Moonwalker";
-			AddScore (a);
+			AddScore ("Moonwalker");
 
 			callAchievement (15);
 			moonCnt++;
 		} else if (objectname == "Mars") {
-			var a = "Red Planet";
-			AddScore (a);
+			AddScore ("Red Planet");
 
 			callAchievement (28);
 		} else if (objectname == "Jupiter") {
-			var a = "Thundergod";
-			AddScore (a);
+			AddScore ("Thundergod");
 
 			callAchievement (33);
 		} else if (objectname == "Saturn") {
-			var a = "Ice Ring";
-			AddScore (a);
+			AddScore ("Ice Ring");
 
 			callAchievement (37);
 		} else if (objectname == "Uranus") {
-			var a = "U+2646";
-			AddScore (a);
+			AddScore ("U+2646");
 
 			callAchievement (39);
 		} else if (objectname == "BlacHole") {
-			var a = "Blac Hole";
-			AddScore (a);
+			AddScore ("Blac Hole");
 
 			callAchievement (41);
 		} else if (objectname == "Neptune") {
 			callAchievement (43);
 		} else if (objectname == "Pluto") {
-			var a = "Midget";
-			AddScore (a);
+			AddScore ("Midget");
 
 			callAchievement (45);
 		} else if (objectname == "Meteor") {
@@ -489,8 +471,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 			Effects.clip = Sound_Spaceship;
 			Effects.Play ();
 		} else if (objectname == "XStarship") {
-			var a = "X wing";
-			AddScore (a);
+			AddScore ("X wing");
 
 			callAchievement (60);
 		} else if (objectname == "PenguinFamily") {
@@ -498,8 +479,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 		} else if (objectname == "Fireworks") {
 			Effects.clip = Sound_Fireworks;
 			Effects.Play ();
-			var a = "Fireworks";
-			AddScore (a);
+			AddScore ("Fireworks");
 
 			GameObject firework = Instantiate (fireWorks) as GameObject;
 			firework.transform.position = player.transform.position;
@@ -555,7 +535,6 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	{
 		var sb = new StringBuilder();
 
-		int j = 0;
 		for (int i = 0; i < dict.Count; ++i)
 		{
 			var c = dict.ElementAt(i);
@@ -564,21 +543,18 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 			sb.Append(key);
 			sb.Append(" x ");
 			sb.Append(val);
-			if (j + 1 < dict.Count)
+			if (i + 1 < dict.Count)
 			{
 				sb.Append(" + ");
 			}
-			++j;
 		}
 	}
 
 	void water_SmoothCollision(bool fromWater) {
 		if (!fromWater) {
-			var a = "Great Dive";
-			AddScore (a);
+			AddScore ("Great Dive");
 		} else {
-			var a = "Tailed";
-			AddScore (a);
+			AddScore ("Tailed");
 		}
 
 		if (!fromWater) {
@@ -587,8 +563,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	}
 	
 	void pls_BackFlip(System.Guid sequence, float value) {
-		var a = "Backflip";
-		AddScore (a);
+		AddScore ("Backflip");
 		AddCombo(sequence, "Back Flip");
 
 		callAchievement (1);
@@ -598,8 +573,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	}
 
 	void pls_Circle(System.Guid sequence, float value) {
-		var a = "Circle";
-		AddScore (a);
+		AddScore ("Circle");
 		AddCombo(sequence, "Circle");
 
 		callAchievement (8);
@@ -609,8 +583,7 @@ public class ScoreScript : SingletonBehaviour<ScoreScript> {
 	
 
 	void pls_ForeFlip(System.Guid sequence, float value) {
-		var a = "Frontflip";
-		AddScore (a);
+		AddScore ("Frontflip");
 		AddCombo(sequence, "Front Flip");
 		flipCnt++;
 		jumpCount++;

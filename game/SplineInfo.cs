@@ -82,8 +82,7 @@ public class SplineInfo {
 		float maxLength = lengths[splineMeshNum][spline];
 		float[] progress = progresses[splineMeshNum][spline];
 		Vector3[] points = interpolatedPoints[splineMeshNum][spline];
-		int idx = progress.Length/2;
-		idx = getIdx (0, progress.Length - 1, distance, progress);
+		int idx = getIdx (0, progress.Length - 1, distance, progress);
 
 		// Stepping back one makes idx and idx+1 bracket the distance. A distance of 0 stays at
 		// index 0.

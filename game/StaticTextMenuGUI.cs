@@ -30,7 +30,7 @@ public class StaticTextMenuGUI : MonoBehaviour
 		UserData.Load();
 		
 		// Keeps the screen on while this menu is open.
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		
 		// Screens 480 pixels wide or less use the small font.

@@ -15,7 +15,7 @@ public class SummaryScreenMgr : MonoBehaviour
     void Start()
     {
         UserData.Load();
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         PointsLabel.text = UserData.racePoints.ToString();
         coinsShown = 0;
         CoinsLabel.text = "0";
@@ -41,7 +41,7 @@ public class SummaryScreenMgr : MonoBehaviour
 			coinsShown = Mathf.Lerp(coinsShown, coinsShown + 10.0f, Time.deltaTime*changingSpeed);
 				
 			// Capped at the race coins so the count stops exactly on that number.
-			coinsShown = Mathf.Min(coinsShown, (float)UserData.raceCoins);
+			coinsShown = Mathf.Min(coinsShown, UserData.raceCoins);
 			CoinsLabel.text = ((int)coinsShown).ToString();
 			// Each coin adds PointsforCoin points; for example 3 coins at 1000 add 3000.
 			PointsLabel.text = (UserData.racePoints + (int)coinsShown * PointsforCoin).ToString();

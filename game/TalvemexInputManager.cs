@@ -195,15 +195,12 @@ public class TalvemexInputManager : MonoBehaviour
 	// Finds all Touchable items under the position
 	Touchable[] FindTouchable(Vector3 position)
 	{
-		Touchable[] touchables = null;
-		
 		Ray ray = Camera.main.ScreenPointToRay(position);
 		RaycastHit[] hits = Physics.RaycastAll(ray);
-		touchables = new Touchable[hits.Length];
+		Touchable[] touchables = new Touchable[hits.Length];
 		for(int i = 0; i < hits.Length; i ++)
 		{
-			GameObject tempObject = hits[i].transform.gameObject;
-			touchables[i] = (Touchable)tempObject.GetComponent(typeof(Touchable));
+			touchables[i] = (Touchable)hits[i].transform.gameObject.GetComponent(typeof(Touchable));
 		}
 		return System.Array.FindAll(touchables, t => t != null);
 	}

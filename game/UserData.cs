@@ -96,11 +96,11 @@ public class UserData : MonoBehaviour
 		PlayerPrefs.SetInt("upgradeLevel_immortal", upgradeLevel_immortal);
 
 
-		PlayerPrefs.SetInt("girlRobo", girlRobo == true ? 1 : 0);
-		PlayerPrefs.SetInt("fattyRobo", fattyRobo == true ? 1 : 0);
-		PlayerPrefs.SetInt("militaryRobo", militaryRobo == true ? 1 : 0);
-		PlayerPrefs.SetInt("ninjaRobo", ninjaRobo == true ? 1 : 0);
-		PlayerPrefs.SetInt("nflRobo", nflRobo == true ? 1 : 0);
+		PlayerPrefs.SetInt("girlRobo", girlRobo ? 1 : 0);
+		PlayerPrefs.SetInt("fattyRobo", fattyRobo ? 1 : 0);
+		PlayerPrefs.SetInt("militaryRobo", militaryRobo ? 1 : 0);
+		PlayerPrefs.SetInt("ninjaRobo", ninjaRobo ? 1 : 0);
+		PlayerPrefs.SetInt("nflRobo", nflRobo ? 1 : 0);
 		
 		PlayerPrefs.SetInt("Level1unLocked", Level1unLocked);
 		PlayerPrefs.SetInt("Level2unLocked", Level2unLocked);
@@ -112,10 +112,10 @@ public class UserData : MonoBehaviour
 		// The bound of 3 must match the length of the four owned_ arrays.
 		for(int i = 0; i < 3; i++)
 		{
-			PlayerPrefs.SetInt("owned_hat" + i, (owned_hat[i] == true) ? 1 : 0);
-			PlayerPrefs.SetInt("owned_assCovers" + i, (owned_assCovers[i] == true) ? 1 : 0);
-			PlayerPrefs.SetInt("owned_cover" + i, (owned_cover[i] == true) ? 1 : 0);
-			PlayerPrefs.SetInt("owned_roller" + i, (owned_roller[i] == true) ? 1 : 0);
+			PlayerPrefs.SetInt("owned_hat" + i, owned_hat[i] ? 1 : 0);
+			PlayerPrefs.SetInt("owned_assCovers" + i, owned_assCovers[i] ? 1 : 0);
+			PlayerPrefs.SetInt("owned_cover" + i, owned_cover[i] ? 1 : 0);
+			PlayerPrefs.SetInt("owned_roller" + i, owned_roller[i] ? 1 : 0);
 		}
 		
 		AchievementLibrary.Save();
@@ -147,11 +147,11 @@ public class UserData : MonoBehaviour
 		
 		// Only a stored value of exactly 1 counts as owned. The outfit loop below treats any
 		// nonzero value as owned.
-		girlRobo = PlayerPrefs.GetInt("girlRobo") == 1 ? true : false;
-		fattyRobo = PlayerPrefs.GetInt("fattyRobo") == 1 ? true : false;
-		militaryRobo = PlayerPrefs.GetInt("militaryRobo") == 1 ? true : false;
-		ninjaRobo = PlayerPrefs.GetInt("ninjaRobo") == 1 ? true : false;
-		nflRobo = PlayerPrefs.GetInt("nflRobo") == 1 ? true : false;
+		girlRobo = PlayerPrefs.GetInt("girlRobo") == 1;
+		fattyRobo = PlayerPrefs.GetInt("fattyRobo") == 1;
+		militaryRobo = PlayerPrefs.GetInt("militaryRobo") == 1;
+		ninjaRobo = PlayerPrefs.GetInt("ninjaRobo") == 1;
+		nflRobo = PlayerPrefs.GetInt("nflRobo") == 1;
 		
 		Level1unLocked = PlayerPrefs.GetInt("Level1unLocked");
 		Level2unLocked = PlayerPrefs.GetInt("Level2unLocked");
@@ -161,10 +161,10 @@ public class UserData : MonoBehaviour
 		
 		for(int i = 0; i < 3; i++)
 		{
-			owned_hat[i] = PlayerPrefs.GetInt("owned_hat" + i) == 0 ? false:true;	
-			owned_assCovers[i] = PlayerPrefs.GetInt("owned_assCovers" + i) == 0 ? false:true;	
-			owned_cover[i] = PlayerPrefs.GetInt("owned_cover" + i) == 0 ? false:true;	
-			owned_roller[i] = PlayerPrefs.GetInt("owned_roller" + i) == 0 ? false:true;	
+			owned_hat[i] = PlayerPrefs.GetInt("owned_hat" + i) != 0;	
+			owned_assCovers[i] = PlayerPrefs.GetInt("owned_assCovers" + i) != 0;	
+			owned_cover[i] = PlayerPrefs.GetInt("owned_cover" + i) != 0;	
+			owned_roller[i] = PlayerPrefs.GetInt("owned_roller" + i) != 0;	
 		}
 		
 		Debug.Log("PlayerPrefs LOAD: " +SFXVolume);
@@ -292,9 +292,7 @@ public class UserData : MonoBehaviour
 	
 	public static bool IsItemUsed(EItemType itemType, int itemLevel)
 	{
-		bool ok = GetItemLevel(itemType) == itemLevel;
-
-		return ok;
+		return GetItemLevel(itemType) == itemLevel;
 	}
 	
 	/// <summary>
@@ -415,9 +413,7 @@ public class UserData : MonoBehaviour
 	
 	public static bool IsItemOwned(EItemType itemType, int itemLevel)
 	{
-		bool result = PlayerPrefs.GetInt("owned_" + itemType + itemLevel) == 1;
-		
-		return result;
+		return PlayerPrefs.GetInt("owned_" + itemType + itemLevel) == 1;
 	}
 	
 	public static void OwnItem(EItemType itemType, int itemLevel)

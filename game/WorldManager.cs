@@ -132,8 +132,7 @@ public class WorldManager : SingletonBehaviour<WorldManager>
             BonusLevelController.animationTime += Time.deltaTime;
             if (BonusLevelController.animationTime > _bonusLevelAnimationTime)
             {
-                var newTime = BonusLevelController.animationTime - _bonusLevelAnimationTime;
-                BonusLevelController.animationTime = newTime;
+                BonusLevelController.animationTime -= _bonusLevelAnimationTime;
             }
         }
     }
@@ -284,8 +283,7 @@ public class WorldManager : SingletonBehaviour<WorldManager>
 
     private Vector3 RelativePosition(MapNode First, MapNode Second, ConnectionPoint Exit)
     {
-        Vector3 Pos = ConnectionPosition(First, Exit) - ConnectionPosition(Second, Second.NodePrefab.Entrance);
-        return Pos;
+        return ConnectionPosition(First, Exit) - ConnectionPosition(Second, Second.NodePrefab.Entrance);
     }
 
     private PrefabPrototype GetRandomPrefab()

@@ -26,7 +26,7 @@ public class playMenuTextInput : MonoBehaviour
 		fieldWidth = 200f;
 		fieldHeight = 30f;
         UserData.Load();
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		// Widths between 480 and 1024 keep whatever font inputStyle already has. OnGUI reads that
 		// font every pass, so one must be set.
 		if(Screen.width <= 480)
