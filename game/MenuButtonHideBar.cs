@@ -7,11 +7,11 @@ public class MenuButtonHideBar : MenuButton
 
     protected override void Init()
     {
-        bar.onShowAtions.Add("Hello World", () =>
+        bar.onShowActions.Add("Hello World", () =>
             {
                 Debug.Log("Hello world!");
             });
-        bar.onHideAtions.Add("Bye bye world", () =>
+        bar.onHideActions.Add("Bye bye world", () =>
         {
             Debug.Log("Bye, bye world");
         });

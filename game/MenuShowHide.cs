@@ -15,19 +15,19 @@ public class MenuShowHide : MonoBehaviour
     private AnimationState animationState;
     private float animationTime;
 
-    public Dictionary<string, System.Action> onShowAtions = new Dictionary<string, Action>();
-	public Dictionary<string, System.Action> onHideAtions = new Dictionary<string, Action>();
+    public Dictionary<string, System.Action> onShowActions = new Dictionary<string, Action>();
+	public Dictionary<string, System.Action> onHideActions = new Dictionary<string, Action>();
 	
 	private void DoOnShowActions()
 	{
-		foreach(var p in onShowAtions){
+		foreach(var p in onShowActions){
 			p.Value();
 		}
 	}
 	
 	private void DoOnHideActions()
 	{
-		foreach(var p in onHideAtions){
+		foreach(var p in onHideActions){
 			p.Value();
 		}
 	}

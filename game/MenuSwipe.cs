@@ -19,8 +19,8 @@ public abstract class MenuSwipe : MonoBehaviour
 		{
 			parentElement = gameObject.GetComponent<MenuElement>();
 		}
-		parentElement.menuShowHide.onShowAtions.Add("SubscribeSwipeEvent", SubscribeSwipeEvent);
-        parentElement.menuShowHide.onHideAtions.Add("UnsubscribeSwipeEvent", UnsubscribeSwipeEvent);
+		parentElement.menuShowHide.onShowActions.Add("SubscribeSwipeEvent", SubscribeSwipeEvent);
+        parentElement.menuShowHide.onHideActions.Add("UnsubscribeSwipeEvent", UnsubscribeSwipeEvent);
 	}
 
 	private void SubscribeSwipeEvent()
